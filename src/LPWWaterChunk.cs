@@ -1,0 +1,10 @@
+/*
+ * An empty Unity component with no fields or behaviour.
+ */
+using UnityEngine;
+
+public class LPWWaterChunk : MonoBehaviour
+{
+
+
+}
