@@ -348,7 +348,7 @@ public class GameClock : SingletonObj<GameClock>
 
                         // Refreshes the shop cells if the shop is open, so the new free item
                         // appears without reopening it.
-                        if (UIManger.Instance.CurrentView == "Shop")
+                        if (UIManger.Instance.CurrentView == "VShop")
                         {
                             UIManger.Instance.UI<VShop>().RefreshCells();
                         }
@@ -860,7 +860,7 @@ public class GameClock : SingletonObj<GameClock>
                 DataManger.Instance.SetInt(DataManger.DataKey.LTOTimeType, 1);
                 DataManger.Instance.SetDateTime(DataManger.DataKey.LTOTime, DateTime.UtcNow);
             }
-            if (UIManger.Instance.CurrentView == "Purchase")
+            if (UIManger.Instance.CurrentView == "VPurchase")
             {
                 UIManger.Instance.UI<VPurchase>().SetContent();
             }
@@ -946,7 +946,7 @@ public class GameClock : SingletonObj<GameClock>
                 }
                 RefreshLtoTime();
 
-                if (UIManger.Instance.CurrentView == "Purchase")
+                if (UIManger.Instance.CurrentView == "VPurchase")
                 {
                     UIManger.Instance.UI<VPurchase>().SetContent();
                 }

@@ -259,7 +259,7 @@ public class Grid
 				break;
             case CheckType.Left:
 			case CheckType.LeftAntiCW:
-				start=8+8*(layer-1);
+				start=8+7*(layer-1);
 				break;
             default:
                 break;

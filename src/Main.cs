@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FairyGUI;
-using fyFairyGUI.Extends;
 using jalriNor;
 using jalriNor.Cs;
 using jalriNor.Excel;
-using DoodleEngine.Cs;
 
 public class Main : View
 {

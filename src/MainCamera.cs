@@ -29,7 +29,8 @@ public class MainCamera : SingletonObject<MainCamera>
     public enum FovType
     {
         Far=60,
-        Near=45
+        Near=45,
+        Small=Near
 
     }
     public int CameraMoveLength = 50;

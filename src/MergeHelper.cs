@@ -789,7 +789,7 @@ public class MergeHelper
             if (GoldEruption.playing)
                 GoldEruption.Stop();
             Golds.visible = true;
-            GoldEruption.Play();
+            GoldEruption.Play(GoldActionEnd);
         }
 
         private void GoldActionEnd()

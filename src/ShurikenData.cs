@@ -1,7 +1,6 @@
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class ShurikenData : DataBase<ShurikenData>
 {

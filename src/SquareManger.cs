@@ -1,4 +1,3 @@
-using DebugDll;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

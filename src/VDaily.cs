@@ -2,7 +2,6 @@ using FairyGUI;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using jalriNor.Cs;
 using jalriNor.Excel;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using J;
 using jalriNor.Cs;
 using FairyGUI;
 

@@ -1,0 +1,6 @@
+/// <summary>
+/// 可存为 Json 的数据
+/// </summary>
+public interface IDataBase<T>
+{
+}
