@@ -51,3 +51,86 @@ public class BigNumberTests
         Assert.Equal("7", N(7).ToString());
     }
 }
+
+public class SavedStateTests
+{
+    [Fact]
+    public void GoldDiamondsKnivesAndLevelSurviveARestart()
+    {
+        Game.Boot(("TutorialStep", 18));
+        Main main = Game.Main;
+        Slot slot = main.MergeHelper.FindEmpty();
+        var knife = new ShurikenData { level = 3, Location = slot.index };
+        main.AddShuriken(knife, Main.AddKnifeType.Buy);
+        slot.SetData(knife);
+        main.AddGold(new BigNumber().SetNumber(2, "K"), Main.SenderType.Shop);
+        main.AddDiamond(7, Main.SenderType.Shop);
+        main.AddExp(DataHelper.Instance.FindExpData(1).level_exp + 1);
+        Game.Wait(2);
+        Game.Restart();
+        Assert.Contains(Game.Main.Shurikens, k => k.level == 3 && k.Location == slot.index && !k.isInSquare);
+        Assert.Equal("2.2K", DataManger.Instance.GetBigNumber(DataManger.DataKey.Gold).ToString());
+        Assert.Equal(GameParameter.InitDiamond + 7, DataManger.Instance.GetInt(DataManger.DataKey.Diamond));
+        Assert.Equal((2, 1), (DataManger.Instance.GetInt(DataManger.DataKey.Level), DataManger.Instance.GetInt(DataManger.DataKey.Exp)));
+        Assert.Contains("grade_n text \"2\"", Game.Screen());
+    }
+
+    [Fact]
+    public void PurchaseCountsAreKeptPerKnifeLevel()
+    {
+        Game.Boot(("TutorialStep", 18), ("BuyShuriken_2", 3));
+        jalriNor.Excel.ItemInfo one = DataHelper.Instance.FindShuriken(1), two = DataHelper.Instance.FindShuriken(2);
+        var price = new BestPrice(two, new BigNumber());
+        price.RefreshPrice();
+        Assert.Equal(two.item_price * System.Math.Pow(two.item_price_grow, 3), price.Price.TryGetDouble(), 3);
+        price = new BestPrice(one, new BigNumber());
+        price.RefreshPrice();
+        Assert.Equal(one.item_price, price.Price.TryGetDouble(), 3);
+        Assert.Equal(0, DataManger.Instance.GetInt(DataManger.DataKey.BuyShuriken));
+    }
+}
+
+public class TableTests
+{
+    [Fact]
+    public void TablesGiveTheKnifeLevelAndRewardRowsTheJobsUse()
+    {
+        Game.Boot(("TutorialStep", 18));
+        DataHelper data = DataHelper.Instance;
+        var knives = data.FindAllKnives();
+        Assert.Equal(GameParameter.MaxShurikenLV, knives.Count);
+        for (int i = 1; i < knives.Count; i++)
+        {
+            Assert.Equal(i + 1, knives[i].item_level);
+            Assert.True(new BigNumber().SetNumber(knives[i].item_price, knives[i].price_unit).IsBiggerThan(new BigNumber().SetNumber(knives[i - 1].item_price * 1.01, knives[i - 1].price_unit)));
+        }
+        Assert.Equal(GameParameter.MaxLevel, data.FindAllExpData().Count);
+        Assert.All(data.FindAllExpData(), e => Assert.InRange(e.knife_slot, 1, 13));
+        foreach (int level in new[] { 1, 7, 30 })
+            Assert.All(data.FindFreeDrop(level), r => Assert.InRange(int.Parse(r.item_id.Substring(6)), 1, level));
+        Assert.Equal(6, data.FindSpinReward("ad_slot").Count);
+        Assert.Equal(data.FindSpinReward("ad_slot").ConvertAll(r => r.item_id), data.FindSpinReward("diamond_slot").ConvertAll(r => r.item_id));
+        for (int day = 1; day <= 7; day++) Assert.NotEmpty(data.FindDailyReward(day));
+        Assert.NotSame(data.GetAllTasks(), data.GetAllTasks());
+        Assert.Equal(9, data.GetAllTasks().Count);
+        Assert.Null(data.FindOfflineEarningUpBuff(0));
+    }
+}
+
+public class GridTests
+{
+    [Fact]
+    public void TheRingSearchStartsAtTheMiddleOfTheSideItLooksTowards()
+    {
+        UnityEngine.PlayerLoop.Reset();
+        Square square = new UnityEngine.GameObject("Square").AddComponent<Square>();
+        square.Init(5);
+        var grasses = new System.Collections.Generic.List<UnityEngine.GameObject>(new UnityEngine.GameObject[25]);
+        grasses[1 * 5 + 0] = new UnityEngine.GameObject("up-left");
+        grasses[3 * 5 + 0] = new UnityEngine.GameObject("down-left");
+        square.SetGrasses(grasses, null);
+        Grid.NodeItem centre = square.GetNode(13);
+        Assert.Equal("down-left", square.GetNearbyNode(centre, Grid.CheckType.LeftAntiCW).Grass.name);
+        Assert.Equal("up-left", square.GetNearbyNode(centre, Grid.CheckType.Left).Grass.name);
+    }
+}
