@@ -31,13 +31,13 @@ public class GameManger : SingletonObj<GameManger>
 
     IEnumerator Start()
     {
+        DateTime last = DataManger.Instance.GetDateTime(DataManger.DataKey.LastOnlineTime);
         while (!UIManger.Instance.Inited)
             yield return null;
         UnityHandler.Instance.onHandle += onHandle;
         StartCut();
         while (UIManger.Instance.IsInLoading)
             yield return null;
-        DateTime last = DataManger.Instance.GetDateTime(DataManger.DataKey.LastOnlineTime);
         if (last.Ticks != 0)
             ShowOffline((long)(DateTime.UtcNow - last).TotalSeconds);
     }
@@ -116,6 +116,7 @@ public class GameManger : SingletonObj<GameManger>
         if (onSkip != null)
             UnityHandler.Instance.onVideoSkip += onSkip;
         UnityHandler.Instance.onVideoSkip += videoEnd;
+        DataManger.Instance.SetBool(DataManger.DataKey.IsRewardAdShow, true);
         DoodlePlatform.ShowVideoAds();
         return true;
     }

@@ -131,7 +131,9 @@ public class ShurikenManger : SingletonObj<ShurikenManger>
         {
             Shurikens[i].GetComponent<Shuriken>().DisappearImmediately();
         }
-        SpeedCutter.Disappear();
+        //方阵已经收掉时割草机早就停了，新方阵会重新安排它
+        if (SingletonObj<SquareManger>.Instance.CurrentSquare != null)
+            SpeedCutter.Disappear();
     }
 
     public ManualShuriken CreateMiniGameShuriken(int level)
