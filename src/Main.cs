@@ -848,6 +848,7 @@ public class Main : View
 		bool isVIPEx = DataManger.Instance.GetBool(DataManger.DataKey.VIP, false);
 		VIPController.selectedIndex = isVIPEx ? 1 : 0;
 		CheckBuyBuyBtn();
+		CheckHandAction();
 		bool hasAd = DoodlePlatform.IsVideoAdsReady();
 		if(!FreeTip.visible && SingletonObj<GameClock>.Instance.IsFreeKnife && hasAd)
 		{

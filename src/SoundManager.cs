@@ -44,7 +44,7 @@ public class SoundManager : MangerBase<SoundManager>
 
     public void PlayingSound(string _soundName)
     {
-        if (effects.Count >= effectCount)
+        if (!DataManger.Instance.GetBool(DataManger.DataKey.SoundSwitch, true) || effects.Count >= effectCount)
         {
             return;
         }

@@ -45,7 +45,7 @@ public class TutorialManger : SingletonObj<TutorialManger>
     /// </summary>
     public void StartTutorial()
     {
-        begin(true);
+        begin();
     }
 
     public void Next()
@@ -53,7 +53,7 @@ public class TutorialManger : SingletonObj<TutorialManger>
         Step++;
         InternalStep = 0;
         DataManger.Instance.SetInt(DataManger.DataKey.TutorialStep, Step);
-        begin(false);
+        begin();
     }
 
     public void ShowTutorialTotastUI(string id)
@@ -72,7 +72,7 @@ public class TutorialManger : SingletonObj<TutorialManger>
         IsInTeching = Step == 8 || Step == 11 || Step == 13 || Step == 14 || Step == 16 || Step == 17 || (Step == 10 && InternalStep == 4);
     }
 
-    private void begin(bool resume)
+    private void begin()
     {
         StopAllCoroutines();
         refreshState();
@@ -83,11 +83,11 @@ public class TutorialManger : SingletonObj<TutorialManger>
         main.RefreshMiniGameBtn();
         if (Step < MaxStep)
         {
-            StartCoroutine(run(main, resume));
+            StartCoroutine(run(main));
         }
     }
 
-    IEnumerator run(Main main, bool resume)
+    IEnumerator run(Main main)
     {
         MergeHelper helper = main.MergeHelper;
         Tips tip = DataHelper.Instance.FindTips("Tutorial_" + Step);
@@ -123,8 +123,9 @@ public class TutorialManger : SingletonObj<TutorialManger>
         {
             main.ShowBalloon();
         }
+        //这一步要操作的界面没开着就打开
         string page = Step == 8 ? "VUnlock" : Step == 11 ? "VSpeed" : Step == 14 ? "VRate" : Step >= 16 ? "VUpgrade" : null;
-        if (page != null && (resume || Step == 14 || Step == 16))
+        if (page != null && !UIManger.Instance.AllUIs[page].IsShowing)
         {
             UIManger.Instance.Show(page);
         }
@@ -140,7 +141,6 @@ public class TutorialManger : SingletonObj<TutorialManger>
         ShurikenData data = new ShurikenData();
         data.level = 1;
         data.Location = slot.index;
-        data.isInSquare = false;
         main.AddShuriken(data, Main.AddKnifeType.FreeDrop);
         return data;
     }

@@ -50,6 +50,7 @@ public class VFreeUpgrade : Dialog
         ADBtn.onClick.Add(AD);
 
         earnedTimes = DataManger.Instance.GetInt(DataManger.DataKey.FreeUpgradeTimes);
+        lastShowFreeUpgradeTime = DataManger.Instance.GetDateTime(DataManger.DataKey.LastFreeUpgradeTime);
         Datas = DataHelper.Instance.FindAllFreeGradeData();
 
         IconUp = FindObject("n25", null).asLoader;

@@ -36,6 +36,8 @@ public static class Game
 
     static void Start()
     {
+        // A new run of the start begins without the static subscribers of the last one.
+        GameClock.SpeedUpIn = GameClock.SpeedUpTimeOut = GameClock.EaringsUpIn = GameClock.EaringsUpTimeOut = null;
         UnityEngine.Random.InitState(1);
         Scene.Start();
         Wait(5);

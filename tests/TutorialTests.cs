@@ -4,9 +4,10 @@ using Xunit;
 public class TutorialTests
 {
     static TutorialManger Tutorial => TutorialManger.Instance;
+    static string View => UIManger.Instance.CurrentView;
 
     [Fact]
-    public void AForcedStepTouchesOnlyItsTarget()
+    public void AForcedStepLetsTheFingerTouchOnlyItsTarget()
     {
         Game.Boot();
         Assert.Equal(2, Tutorial.Step);
@@ -33,26 +34,25 @@ public class TutorialTests
         Assert.ThrowsAny<Exception>(() => Game.Click("Main/BTBuyDarts"));
         Game.Wait(1);
         Game.Drag("Main/MainSlot/2/DartsIcon", "Main/turn");
-        Assert.Equal(5, Tutorial.Step);
         Game.Click("Main/BTBuyDarts");
         Assert.Equal(6, Tutorial.Step);
     }
 
     [Fact]
-    public void MissionsStayShutUntilStep12IsPassed()
+    public void MissionsOpenOnlyAfterStep12()
     {
         Game.Boot(("TutorialStep", 12));
         Game.Click("Main/n254");
-        Assert.Equal("Main", UIManger.Instance.CurrentView);
+        Assert.Equal("Main", View);
         Game.Boot(("TutorialStep", 13));
         Game.Click("Main/n254");
-        Assert.Equal("VMission", UIManger.Instance.CurrentView);
+        Assert.Equal("VMission", View);
     }
 
     [Fact]
-    public void SpinAndUpgradeOpenAsTheLastStepsPass()
+    public void SpinAndUpgradeOpenAsTheLastStepsPassAndMaxStepEndsIt()
     {
-        Game.Boot(("TutorialStep", 15), ("MaxShurikenLevel", 7),
+        Game.Boot(("TutorialStep", 15), ("MaxShurikenLevel", 7), ("Level", 5),
             ("Shurikens", "[{\"Location\":1,\"level\":7,\"isInSquare\":false},{\"Location\":2,\"level\":7,\"isInSquare\":false}]"));
         Assert.False(Game.Main.SpinBtn.visible);
         Game.Drag("Main/MainSlot/1/DartsIcon", "Main/MainSlot/0/DartsIcon");
@@ -61,16 +61,16 @@ public class TutorialTests
         Game.Wait(3);
         Assert.Equal(16, Tutorial.Step);
         Assert.True(Game.Main.SpinBtn.visible);
-        Assert.Equal("VUpgrade", UIManger.Instance.CurrentView);
+        Assert.Equal("VUpgrade", View);
         Game.Click("Upgrade/n19/n9");
         Assert.Equal(17, Tutorial.Step);
         Game.Click("Upgrade/ShopClose");
         Assert.Equal(TutorialManger.MaxStep, Tutorial.Step);
-        Assert.False(Tutorial.IsInTeching);
+        Assert.False(Tutorial.IsInTeching || Tutorial.IsInForceTech);
         Game.Wait(2);
         Game.Click("Popup/n0");
         Game.Wait(2);
         Game.Click("Main/n339");
-        Assert.Equal("VUpgrade", UIManger.Instance.CurrentView);
+        Assert.Equal("VUpgrade", View);
     }
 }

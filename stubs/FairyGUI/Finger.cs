@@ -29,7 +29,7 @@ namespace FairyGUI
         public static void Drag(string from, string to)
         {
             GObject source = Reach(from);
-            GObject dest = Find(to, out GObject _);
+            GObject dest = Reach(to, false);
             Vector2 start = Centre(source), end = Centre(dest);
             DragDropManager drag = DragDropManager.inst;
             Press(source, start);
@@ -135,15 +135,17 @@ namespace FairyGUI
             return Inner(o);
         }
 
-        /// <summary>Finds the object and checks that a finger can touch it: shown, touchable, not covered.</summary>
-        static GObject Reach(string path)
+        /// <summary>Finds the object and checks that a finger can touch it: shown, touchable, not covered.
+        /// A place to drag to needs only to be shown.</summary>
+        static GObject Reach(string path, bool touch = true)
         {
             GObject target = Find(path, out GObject page);
             for (GObject o = target; o != GRoot.inst; o = o.Up)
             {
                 if (!o.Shown) throw new InvalidOperationException(path + ": " + o.name + " is hidden");
-                if (!o.touchable) throw new InvalidOperationException(path + ": " + o.name + " is not touchable");
+                if (!o.touchable && touch) throw new InvalidOperationException(path + ": " + o.name + " is not touchable");
             }
+            if (!touch) return target;
             List<GObject> pages = GRoot.inst.children;
             for (int i = pages.IndexOf(page) + 1; i < pages.Count; i++)
                 if (pages[i].Shown && pages[i].touchable)
