@@ -109,7 +109,6 @@ public class ShurikenManger : SingletonObj<ShurikenManger>
             if (shuriken.Location == location)
             {
                 Shurikens.RemoveAt(i);
-                shuriken.Disappear();
                 shuriken.DelayDestroy();
                 return;
             }
@@ -118,9 +117,11 @@ public class ShurikenManger : SingletonObj<ShurikenManger>
 
     public void DisappearAll()
     {
+        //藏起来的刀不用再收
         for (int i = 0; i < Shurikens.Count; i++)
         {
-            Shurikens[i].GetComponent<Shuriken>().Disappear();
+            if (Shurikens[i].activeSelf)
+                Shurikens[i].GetComponent<Shuriken>().Disappear();
         }
         SpeedCutter.Disappear();
     }

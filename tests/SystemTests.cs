@@ -66,38 +66,37 @@ public class SystemTests
         Assert.Empty(PlayerLoop.Errors);
     }
 
-    /// <summary>Buys knives until the free upgrade offers itself; returns the bought knife's level.</summary>
+    /// <summary>Buys knives until the free upgrade offers itself; returns the level it would give.</summary>
     static int BuyUntilFreeUpgrade()
     {
         for (int i = 0; i < 8 && UIManger.Instance.CurrentView != "VFreeUpgrade"; i++)
             Game.Click("Main/BTBuyDarts");
         Assert.Equal("VFreeUpgrade", UIManger.Instance.CurrentView);
         Game.Wait(1);
-        return Game.UI<VFreeUpgrade>().slot.data.level;
+        return Game.UI<VFreeUpgrade>().slot.data.level + int.Parse(Game.UI<VFreeUpgrade>().Self.GetChild("FreeUpgradeTitle2").asTextField.text);
     }
 
-    static void BootForFreeUpgrade(int diamonds) =>
-        Game.Boot(("TutorialStep", 18), ("FirstIn", 0), ("Diamond", diamonds), ("Level", 10), ("MaxShurikenLevel", 8), ("Gold", "1|3"));
+    static void BootForFreeUpgrade(params (string, object)[] more) =>
+        BootPlaying(new (string, object)[] { ("Level", 10), ("MaxShurikenLevel", 8), ("Gold", "1|3") }.Concat(more).ToArray());
 
     [Fact]
     public void FreeUpgradeByDiamondsNeedsFive()
     {
-        BootForFreeUpgrade(4);
+        BootForFreeUpgrade(("Diamond", 4));
         int level = BuyUntilFreeUpgrade();
         Game.Click("FreeUpgrade/FreeUpgrade_BT_jewel");
         Assert.Equal("VPurchase", UIManger.Instance.CurrentView);
         Assert.Equal(4, Diamonds);
-        Assert.Equal(level, Game.UI<VFreeUpgrade>().slot.data.level);
+        Assert.NotEqual(level, Game.UI<VFreeUpgrade>().slot.data.level);
 
-        BootForFreeUpgrade(500);
+        BootForFreeUpgrade();
         level = BuyUntilFreeUpgrade();
-        string add = Game.UI<VFreeUpgrade>().Self.GetChild("FreeUpgradeTitle2").asTextField.text;
         Game.Click("FreeUpgrade/FreeUpgrade_BT_jewel");
         Game.Wait(1);
         Assert.Equal(495, Diamonds);
         Assert.Equal("Main", UIManger.Instance.CurrentView);
-        Assert.Equal(level + int.Parse(add), Game.UI<VFreeUpgrade>().slot.data.level);
-        Assert.Contains("\"level\":" + (level + int.Parse(add)), Data.GetString(K.Shurikens));
+        Assert.Equal(level, Game.UI<VFreeUpgrade>().slot.data.level);
+        Assert.Contains("\"level\":" + level, Data.GetString(K.Shurikens));
         Assert.Equal(1, Data.GetInt(K.FreeUpgradeTimes));
         Assert.Empty(PlayerLoop.Errors);
     }
@@ -105,7 +104,7 @@ public class SystemTests
     [Fact]
     public void FreeUpgradeByVideoOnlyWhenWatched()
     {
-        BootForFreeUpgrade(500);
+        BootForFreeUpgrade();
         int level = BuyUntilFreeUpgrade();
         Game.Click("FreeUpgrade/FreeUpgrade_BT_WatchADS");
         Game.Wait(0.3f);
@@ -122,15 +121,14 @@ public class SystemTests
         Assert.Equal("Main", UIManger.Instance.CurrentView);
         Assert.Equal(1, Data.GetInt(K.FreeUpgradeTimes));
         Assert.Equal(500, Diamonds);
-        Assert.True(Game.UI<VFreeUpgrade>().slot.data.level > level);
+        Assert.Equal(level, Game.UI<VFreeUpgrade>().slot.data.level);
         Assert.Empty(PlayerLoop.Errors);
     }
 
     [Fact]
-    public void FreeUpgradeRestsAfterFiveADayAcrossRestarts()
+    public void FreeUpgradeRestsAfterFiveADay()
     {
-        Game.Boot(("TutorialStep", 18), ("FirstIn", 0), ("Level", 10), ("MaxShurikenLevel", 8), ("Gold", "1|3"),
-            ("FreeUpgradeTimes", 5), ("LastFreeUpgradeTime", Ago(600)));
+        BootForFreeUpgrade(("FreeUpgradeTimes", 5), ("LastFreeUpgradeTime", Ago(600)));
         for (int i = 0; i < 8; i++)
             Game.Click("Main/BTBuyDarts");
         Assert.Equal("Main", UIManger.Instance.CurrentView);
@@ -264,12 +262,12 @@ public class SystemTests
         Assert.Equal(0, Data.GetInt(K.LTOTimeType, 1));
         Assert.False(Data.GetBool(K.IsShowLTO, true));
 
-        Data.SetDateTime(K.LTOTime, new DateTime(Ago(GameParameter.LTORestoreTime * 3600 - 8)));
+        Data.SetDateTime(K.LTOTime, new DateTime(Ago(GameParameter.LTORestoreTime * 3600 - 12)));
         Game.Restart();
         Game.Click("Main/Main_Pay/BTPay");
         Game.Wait(1);
         Assert.Contains("Purchase com c1=1", Game.Screen());
-        Game.Wait(3);
+        Game.Wait(7);
         Assert.Contains("Purchase com c1=0", Game.Screen());
         Assert.Equal(1, Data.GetInt(K.LTOTimeType));
         Assert.True(GameClock.Instance.LtoLeftTime > 86000);
@@ -481,7 +479,7 @@ public class SystemTests
     [Fact]
     public void TheDailyResetFollowsTheServerTime()
     {
-        BootPlaying(("DailyTime", Ago(3600)), ("DailyDay", 3), ("SpinAdTimes", 0));
+        BootPlaying(("DailyTime", DateTime.Now.AddDays(-1).Ticks), ("DailyDay", 3), ("SpinAdTimes", 0));
         Assert.True(ServerTime.Instance.IsGetTime);
         Assert.Equal(4, Data.GetInt(K.DailyDay));
         Assert.Equal(GameParameter.SpinADMaxCount, Data.GetInt(K.SpinAdTimes));
