@@ -25,6 +25,16 @@ public class DataHelper : Singleton<DataHelper>
         return cache;
     }
 
+    /// <summary>
+    /// 排好序的新列表
+    /// </summary>
+    private static List<T> sorted<T>(List<T> rows, System.Comparison<T> by)
+    {
+        List<T> list = new List<T>(rows);
+        list.Sort(by);
+        return list;
+    }
+
     #region 刀和升级
     public ItemInfo FindShuriken(int level)
     {
@@ -36,9 +46,7 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<ItemInfo> FindAllKnives()
     {
-        List<ItemInfo> list = load(ref items).FindAll(i => i.item_type == "knife");
-        list.Sort((a, b) => a.item_level - b.item_level);
-        return list;
+        return sorted(load(ref items).FindAll(i => i.item_type == "knife"), (a, b) => a.item_level - b.item_level);
     }
 
     /// <summary>
@@ -73,9 +81,7 @@ public class DataHelper : Singleton<DataHelper>
 
     public List<PlayerExp> FindAllExpData()
     {
-        List<PlayerExp> list = new List<PlayerExp>(load(ref exps));
-        list.Sort((a, b) => a.level_num - b.level_num);
-        return list;
+        return sorted(load(ref exps), (a, b) => a.level_num - b.level_num);
     }
     #endregion
 
@@ -134,9 +140,7 @@ public class DataHelper : Singleton<DataHelper>
 
     private List<Reward> findRewards(System.Predicate<Reward> match)
     {
-        List<Reward> list = load(ref rewards).FindAll(match);
-        list.Sort((a, b) => a.sample - b.sample);
-        return list;
+        return sorted(load(ref rewards).FindAll(match), (a, b) => a.sample - b.sample);
     }
 
     public Grass FindGrass(string id)
@@ -159,9 +163,7 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<TaskInfo> GetAllTasks()
     {
-        List<TaskInfo> list = load(ref tasks).FindAll(t => t.task_class == 1);
-        list.Sort((a, b) => string.CompareOrdinal(a.task_id, b.task_id));
-        return list;
+        return sorted(load(ref tasks).FindAll(t => t.task_class == 1), (a, b) => string.CompareOrdinal(a.task_id, b.task_id));
     }
 
     /// <summary>
@@ -179,16 +181,12 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<TimeCost> FindAllTimeCost()
     {
-        List<TimeCost> list = new List<TimeCost>(load(ref timeCosts));
-        list.Sort((a, b) => a.time_value - b.time_value);
-        return list;
+        return sorted(load(ref timeCosts), (a, b) => a.time_value - b.time_value);
     }
 
     public List<FreeUpgrade> FindAllFreeGradeData()
     {
-        List<FreeUpgrade> list = new List<FreeUpgrade>(load(ref freeUpgrades));
-        list.Sort((a, b) => a.level_num - b.level_num);
-        return list;
+        return sorted(load(ref freeUpgrades), (a, b) => a.level_num - b.level_num);
     }
 
     /// <summary>
@@ -196,9 +194,7 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<Bucks> FindAllPurchase()
     {
-        List<Bucks> list = new List<Bucks>(load(ref bucks));
-        list.Sort((a, b) => a.diamond - b.diamond);
-        return list;
+        return sorted(load(ref bucks), (a, b) => a.diamond - b.diamond);
     }
 
     /// <summary>
@@ -206,9 +202,7 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<Offline> FindAllOffline()
     {
-        List<Offline> list = new List<Offline>(load(ref offlines));
-        list.Sort((a, b) => a.min_time - b.min_time);
-        return list;
+        return sorted(load(ref offlines), (a, b) => a.min_time - b.min_time);
     }
 
     /// <summary>
@@ -216,9 +210,7 @@ public class DataHelper : Singleton<DataHelper>
     /// </summary>
     public List<LevelInfoNew> FindMiniStages(int miniLevel)
     {
-        List<LevelInfoNew> list = load(ref miniStages).FindAll(l => l.level_class == miniLevel);
-        list.Sort((a, b) => string.CompareOrdinal(a.level_id, b.level_id));
-        return list;
+        return sorted(load(ref miniStages).FindAll(l => l.level_class == miniLevel), (a, b) => string.CompareOrdinal(a.level_id, b.level_id));
     }
 
     public Tips FindTips(string id)

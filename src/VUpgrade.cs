@@ -261,7 +261,7 @@ public class VUpgrade : Dialog
 
         public bool CheckCanBuy(BigNumber allGold)
         {
-            return allGold.IsBiggerThan(price);
+            return BuffLv < 10 && allGold.IsBiggerThan(price);
         }
 
         public void Buy()
