@@ -16,6 +16,13 @@ public class SystemTests
     static string Knives(params int[] levels) =>
         "[" + string.Join(",", levels.Select((l, i) => "{\"Location\":" + (i + 1) + ",\"level\":" + l + ",\"isInSquare\":false}")) + "]";
     static long Ago(double seconds) => DateTime.UtcNow.AddSeconds(-seconds).Ticks;
+    /// <summary>Clicks with the device's billing switched to paid, then waits for its answer.</summary>
+    static void ClickPaid(string path, float wait)
+    {
+        Android.UnityPlayerActivity.Paid = true;
+        try { Game.Click(path); Game.Wait(wait); }
+        finally { Android.UnityPlayerActivity.Paid = false; }
+    }
     static void Send(string method, string arg) { PlayerLoop.SendMessage("UnityHandler", method, arg); PlayerLoop.Frame(); }
 
     static void BootPlaying(params (string, object)[] more) =>
@@ -228,13 +235,7 @@ public class SystemTests
         Assert.True(GObjectAt(page, "Pur_pay1").touchable);
         Game.Click("Purchase/Pur_pay3");
         Assert.Equal(500, Diamonds);
-        Android.UnityPlayerActivity.Paid = true;
-        try
-        {
-            Game.Click("Purchase/Pur_pay3");
-            Game.Wait(0.1f);
-        }
-        finally { Android.UnityPlayerActivity.Paid = false; }
+        ClickPaid("Purchase/Pur_pay3", 0.1f);
         Assert.Equal(1060, Diamonds);
         Assert.True(GObjectAt(page, "Pur_pay3").touchable);
         Game.Click("Purchase/Purchase_Close");
@@ -272,13 +273,7 @@ public class SystemTests
         Assert.Equal(1, Data.GetInt(K.LTOTimeType));
         Assert.True(GameClock.Instance.LtoLeftTime > 86000);
 
-        Android.UnityPlayerActivity.Paid = true;
-        try
-        {
-            Game.Click("Purchase/n28/Purchase_BT_up");
-            Game.Wait(1);
-        }
-        finally { Android.UnityPlayerActivity.Paid = false; }
+        ClickPaid("Purchase/n28/Purchase_BT_up", 1);
         Assert.Equal(680, Diamonds);
         Assert.Equal(0, Data.GetInt(K.LTOTimeType, 1));
         Assert.Equal("VRewardPropup", UIManger.Instance.CurrentView);
@@ -300,13 +295,7 @@ public class SystemTests
         Game.Click("Member/Member_BT_PER");
         Assert.False(Game.UI<VVIP>().SubscribeBtn.grayed);
         Assert.False(Data.GetBool(K.VIP));
-        Android.UnityPlayerActivity.Paid = true;
-        try
-        {
-            Game.Click("Member/Member_BT_PER");
-            Game.Wait(0.1f);
-        }
-        finally { Android.UnityPlayerActivity.Paid = false; }
+        ClickPaid("Member/Member_BT_PER", 0.1f);
         Assert.True(Data.GetBool(K.VIP));
         Assert.Equal(slots + 1, Main.MaxLocation);
         Assert.False(Game.UI<VVIP>().SubscribeBtn.touchable);
