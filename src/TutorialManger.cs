@@ -98,8 +98,11 @@ public class TutorialManger : SingletonObj<TutorialManger>
         }
         if (Step == (int)TutorialSteps.Basketball2)
         {
-            Slot slot = helper.FindEmpty();
-            slot.SetGift(give(main, slot));
+            //重启时第3把刀已给过（存成了刀）：不再给，清空格子装回箱子
+            Slot slot = main.Shurikens.Count > 2 ? helper.Slots[main.Shurikens[2].Location - 1] : helper.FindEmpty();
+            ShurikenData data = slot.data ?? give(main, slot);
+            slot.RemoveData();
+            slot.SetGift(data);
         }
         if (Step <= 8)
         {

@@ -26,8 +26,12 @@ public class TutorialTests
     public void ARestartResumesAtTheSavedStep()
     {
         Game.Boot();
+        int knives = Game.Main.Shurikens.Count;
         Game.Drag("Main/MainSlot/0/DartsIcon", "Main/turn");
         Game.Wait(2);
+        Game.Restart();
+        Assert.Equal(3, Tutorial.Step);
+        Assert.Equal(knives + 1, Game.Main.Shurikens.Count);
         Game.Click("Main/MainSlot/2/Dartsbg2");
         Game.Restart();
         Assert.Equal(4, Tutorial.Step);
