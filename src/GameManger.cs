@@ -82,7 +82,7 @@ public class GameManger : SingletonObj<GameManger>
         if (type == GameType.ManuallyCut)
         {
             squares.DisappearImmediately();
-            LevelInfoNew stage = DataHelper.Instance.FindMiniStages(DataManger.Instance.GetInt(DataManger.DataKey.MiniLevel, 1))[MGameManger.CurrentLvIndex];
+            LevelInfoNew stage = MGameManger.currentStage();
             squares.CreateAbnormitySquare(stage);
             camera.ChangeToMiniGame();
             UIManger.Instance.UI<VGame>().SetLevelInfo(stage);

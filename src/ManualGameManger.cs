@@ -117,7 +117,7 @@ public class ManualGameManger : MonoBehaviour
         squares.CurrentAbnormitySquare.Show();
     }
 
-    LevelInfoNew currentStage()
+    public LevelInfoNew currentStage()
     {
         return DataHelper.Instance.FindMiniStages(DataManger.Instance.GetInt(DataManger.DataKey.MiniLevel, 1))[CurrentLvIndex];
     }

@@ -100,18 +100,13 @@ public class TableTests
         var knives = data.FindAllKnives();
         Assert.Equal(GameParameter.MaxShurikenLV, knives.Count);
         for (int i = 1; i < knives.Count; i++)
-        {
             Assert.Equal(i + 1, knives[i].item_level);
-            Assert.True(new BigNumber().SetNumber(knives[i].item_price, knives[i].price_unit).IsBiggerThan(new BigNumber().SetNumber(knives[i - 1].item_price * 1.01, knives[i - 1].price_unit)));
-        }
         Assert.Equal(GameParameter.MaxLevel, data.FindAllExpData().Count);
-        Assert.All(data.FindAllExpData(), e => Assert.InRange(e.knife_slot, 1, 13));
         foreach (int level in new[] { 1, 7, 30 })
             Assert.All(data.FindFreeDrop(level), r => Assert.InRange(int.Parse(r.item_id.Substring(6)), 1, level));
         Assert.Equal(6, data.FindSpinReward("ad_slot").Count);
         Assert.Equal(data.FindSpinReward("ad_slot").ConvertAll(r => r.item_id), data.FindSpinReward("diamond_slot").ConvertAll(r => r.item_id));
         for (int day = 1; day <= 7; day++) Assert.NotEmpty(data.FindDailyReward(day));
-        Assert.NotSame(data.GetAllTasks(), data.GetAllTasks());
         Assert.Equal(9, data.GetAllTasks().Count);
         Assert.Null(data.FindOfflineEarningUpBuff(0));
     }

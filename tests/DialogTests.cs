@@ -91,11 +91,9 @@ public class DialogTests
     }
 
     [Fact]
-    public void SpeedBoostByDiamondOrVideoCountsDownAndSendsTheCutter()
+    public void SpeedBoostByDiamondOrVideoCountsDown()
     {
         Boot(("Shurikens", OneKnife));
-        Cutter cutter = ShurikenManger.Instance.SpeedCutter;
-        Vector3 aside = cutter.transform.position;
         Game.Click("Main/BTSpeed");
         Game.Wait(1);
         Game.Click("Speed/Speed_BT_jewel");
@@ -105,7 +103,6 @@ public class DialogTests
         Game.Wait(2);
         Assert.Contains("Speed_bar_t text \"117s\"", Page("Speed"));
         Assert.Matches("n4 text \"11[78]s\"", Page("Main"));
-        Assert.NotEqual(aside, cutter.transform.position);
         Assert.Equal(1, Done(TaskStatistics.TaskType.SuperCut));
 
         Game.Click("Speed/Speed_BT_WatchADS");

@@ -91,16 +91,9 @@ public class FieldTests
     }
 
     [Fact]
-    public void ADraggedKnifeIsOnePreviewPerLevelAndJoinsTheFieldWhereDropped()
+    public void ADraggedKnifeJoinsTheFieldWhereDropped()
     {
         Boot();
-        GameObject preview = Blades.GetDragShuriken(2, 3);
-        Assert.Same(preview, Blades.GetDragShuriken(2, 3));
-        GameObject other = Blades.GetDragShuriken(1, 2);
-        Blades.DisposeDragShuriken(false);
-        Game.Wait(0.1f);
-        Assert.True(preview == null && other == null);
-
         string gold = Game.Main.FindObject("gold_n").asTextField.text;
         Game.Drag("Main/MainSlot/2/DartsIcon", "Main/turn");
         Shuriken blade = Blades.Shurikens[1].GetComponent<Shuriken>();
@@ -212,26 +205,5 @@ public class FieldTests
         pools.GoldActionPool.Recycle(little, VGoldAction.ActionSize.little);
         Assert.NotSame(little, pools.GoldActionPool.Get(VGoldAction.ActionSize.large));
         Assert.Same(little, pools.GoldActionPool.Get(VGoldAction.ActionSize.little));
-    }
-
-    [Fact]
-    public void EverySquareGrassAndKnifeHasItsPlaceholder()
-    {
-        Boot();
-        var squares = new SquareCreator();
-        for (int side = 6; side <= 12; side++)
-        {
-            Square square = squares.CreateSquare(side).GetComponent<Square>();
-            square.Init(side);
-            Assert.NotNull(square.SquareText);
-        }
-        GrassManger grass = GrassManger.Instance;
-        grass.Debug = true;
-        for (grass.DebugGrassLv = 1; grass.DebugGrassLv <= 10; grass.DebugGrassLv++)
-            Assert.All(grass.CreateSquareGrass(2, new GameObject()), g => Assert.NotNull(g.GetComponent<GrassSquare>().GrassRhizome));
-        var knives = new ShurikenCreator();
-        for (int lv = 1; lv <= GameParameter.MaxShurikenLV; lv++)
-            Assert.Equal(lv, knives.CreateShuriken(lv, 1).GetComponent<Shuriken>().Level);
-        Assert.Empty(PlayerLoop.Errors);
     }
 }

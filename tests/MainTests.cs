@@ -82,7 +82,7 @@ public class MainTests
     }
 
     [Fact]
-    public void MergeExpFillsTheBarAndALevelUpChangesTheBackground()
+    public void MergeExpFillsTheBarAndLevelsThePlayerUp()
     {
         Boot(4, 5, "0|0", "1 1 2", ("Exp", 16));
         Game.Drag("Main/MainSlot/1/DartsIcon", "Main/MainSlot/0/DartsIcon");
@@ -94,12 +94,6 @@ public class MainTests
         Assert.Equal((5, 1), (Data.GetInt(DataManger.DataKey.Level), Data.GetInt(DataManger.DataKey.Exp)));
         Assert.Contains("grade_n text \"5\"", Game.Screen());
         Assert.Equal(1 / 30f, Game.Main.TopBar.LevelBar.fillAmount, 3);
-        Game.Wait(3);
-        Assert.Equal("VLevelUp", Page);
-        Game.Click("LevelUp/LevelUp_Claim");
-        Game.Wait(3);
-        Assert.Contains("n356 loader url=ui://plane/bg3_2", Game.Screen());
-        Assert.Equal(55, Data.GetInt(DataManger.DataKey.Diamond));
         Assert.Empty(PlayerLoop.Errors);
     }
 

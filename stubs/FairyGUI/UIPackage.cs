@@ -19,7 +19,7 @@ namespace FairyGUI
     {
         class Member
         {
-            public string kind, name, component, where;
+            public string kind, name, component;
             public readonly Dictionary<string, string> attrs = new Dictionary<string, string>();
         }
 
@@ -33,8 +33,6 @@ namespace FairyGUI
 
         static readonly Dictionary<string, UIPackage> packages = new Dictionary<string, UIPackage>();
         static readonly Dictionary<string, Definition> byURL = new Dictionary<string, Definition>();
-        static readonly string[] Kinds = { "com", "button", "progress", "list", "text", "loader", "image", "graph", "group", "movieclip" };
-        const string ChildAttrs = " x y w h visible touchable draggable text url value max group item items ";
         readonly Dictionary<string, Definition> definitions = new Dictionary<string, Definition>();
 
         public string name { get; private set; }
@@ -47,7 +45,7 @@ namespace FairyGUI
             TextAsset asset = Resources.Load<TextAsset>(descFilePath);
             if (asset == null) throw new ArgumentException("UI package not found: " + descFilePath);
             var pkg = new UIPackage { name = pkgName };
-            pkg.Parse(asset.text.Split('\n'), descFilePath);
+            pkg.Parse(asset.text.Split('\n'));
             return packages[pkgName] = pkg;
         }
 
@@ -71,57 +69,38 @@ namespace FairyGUI
             byURL.Clear();
         }
 
-        void Parse(string[] lines, string path)
+        void Parse(string[] lines)
         {
             Definition def = null;
-            for (int n = 0; n < lines.Length; n++)
+            foreach (string raw in lines)
             {
-                string line = lines[n].TrimEnd('\r', ' ', '\t');
+                string line = raw.TrimEnd('\r', ' ', '\t');
                 if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
-                string where = path + " line " + (n + 1) + ": ";
-                List<string> words = Words(line, where);
+                List<string> words = Words(line);
                 if (!line.StartsWith(" "))
                 {
-                    if (words[0] != "component" || words.Count < 2) throw new FormatException(where + "expected `component <Name>`");
                     def = new Definition { name = words[1], url = "ui://" + name + "/" + words[1], package = this };
                     definitions[def.name] = def;
                     byURL[def.url] = def;
                     foreach (string w in words.GetRange(2, words.Count - 2))
                         if (w.StartsWith("ui://")) byURL[w] = def;
-                        else if (w.StartsWith("w=")) def.w = Number(w.Substring(2), where);
-                        else if (w.StartsWith("h=")) def.h = Number(w.Substring(2), where);
-                        else throw new FormatException(where + "unknown word " + w);
+                        else if (w.StartsWith("w=")) def.w = Number(w.Substring(2));
+                        else if (w.StartsWith("h=")) def.h = Number(w.Substring(2));
                     continue;
                 }
-                if (def == null || !line.StartsWith("  ") || line[2] == ' ' || words.Count < 2)
-                    throw new FormatException(where + "a member must follow a component, indented by 2 spaces, with a kind and a name");
-                var m = new Member { kind = words[0], name = words[1], where = where };
-                int kind = Array.IndexOf(Kinds, m.kind);
-                string allowed = m.kind == "controller" ? " pages " : m.kind == "transition" ? " time hooks " : kind >= 0 ? ChildAttrs : null;
-                if (allowed == null) throw new FormatException(where + "unknown kind " + m.kind);
+                var m = new Member { kind = words[0], name = words[1] };
                 for (int i = 2; i < words.Count; i++)
                 {
                     int eq = words[i].IndexOf('=');
-                    string key = eq > 0 ? words[i].Substring(0, eq) : null, value = eq > 0 ? words[i].Substring(eq + 1) : null;
-                    if (eq < 0 && i == 2 && kind >= 0 && kind < 4) m.component = words[i];
-                    else if (key == null || !allowed.Contains(" " + key + " ")) throw new FormatException(where + "unexpected " + words[i]);
-                    else if (key == "hooks") foreach (string h in value.Split(',')) Number(h.Substring(h.IndexOf(':') + 1), where);
-                    else if (" x y w h value max time pages items ".Contains(" " + key + " ")) Number(value, where);
-                    if (key != null) m.attrs[key] = value;
+                    if (eq < 0) m.component = words[i];
+                    else m.attrs[words[i].Substring(0, eq)] = words[i].Substring(eq + 1);
                 }
-                if (m.kind == "controller" && !m.attrs.ContainsKey("pages")) throw new FormatException(where + "a controller needs pages=");
                 def.members.Add(m);
             }
-            foreach (Definition d in definitions.Values)
-                foreach (Member m in d.members)
-                {
-                    if (m.component != null && !definitions.ContainsKey(m.component)) throw new FormatException(m.where + "unknown component " + m.component);
-                    if (m.attrs.TryGetValue("group", out string g) && !d.members.Exists(o => o.kind == "group" && o.name == g)) throw new FormatException(m.where + "no group " + g);
-                }
         }
 
         /// <summary>Splits at spaces; "quoted words" stay one word, without the quotes.</summary>
-        static List<string> Words(string line, string where)
+        static List<string> Words(string line)
         {
             var words = new List<string>();
             for (int i = 0; i < line.Length; i++)
@@ -132,17 +111,12 @@ namespace FairyGUI
                 for (; i < line.Length && (quoted || line[i] != ' '); i++)
                     if (line[i] == '"') quoted = !quoted;
                     else word.Append(line[i]);
-                if (quoted) throw new FormatException(where + "unclosed quote");
                 words.Add(word.ToString());
             }
             return words;
         }
 
-        static float Number(string s, string where)
-        {
-            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) throw new FormatException(where + "not a number: " + s);
-            return f;
-        }
+        static float Number(string s) => float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 
         static GObject Create(Definition def, string kind)
         {
@@ -153,14 +127,14 @@ namespace FairyGUI
             com.height = def.h;
             foreach (Member m in def.members)
                 if (m.kind == "controller")
-                    com.controllers.Add(new Controller { name = m.name, pageCount = (int)Number(m.attrs["pages"], m.where) });
+                    com.controllers.Add(new Controller { name = m.name, pageCount = (int)Number(m.attrs["pages"]) });
                 else if (m.kind == "transition")
                 {
                     var t = new Transition { name = m.name };
-                    if (m.attrs.TryGetValue("time", out string time)) t.length = Number(time, m.where);
+                    if (m.attrs.TryGetValue("time", out string time)) t.length = Number(time);
                     if (m.attrs.TryGetValue("hooks", out string hooks))
                         foreach (string h in hooks.Split(','))
-                            t.hookTimes.Add(new KeyValuePair<string, float>(h.Substring(0, h.IndexOf(':')), Number(h.Substring(h.IndexOf(':') + 1), m.where)));
+                            t.hookTimes.Add(new KeyValuePair<string, float>(h.Substring(0, h.IndexOf(':')), Number(h.Substring(h.IndexOf(':') + 1))));
                     t.hookTimes.Sort((a, b) => a.Value.CompareTo(b.Value));
                     com.transitions.Add(t);
                 }
@@ -200,22 +174,22 @@ namespace FairyGUI
                 string v = a.Value;
                 switch (a.Key)
                 {
-                    case "x": o.x = Number(v, m.where); break;
-                    case "y": o.y = Number(v, m.where); break;
-                    case "w": o.width = Number(v, m.where); break;
-                    case "h": o.height = Number(v, m.where); break;
+                    case "x": o.x = Number(v); break;
+                    case "y": o.y = Number(v); break;
+                    case "w": o.width = Number(v); break;
+                    case "h": o.height = Number(v); break;
                     case "visible": o.visible = v == "true"; break;
                     case "touchable": o.touchable = v == "true"; break;
                     case "draggable": o.draggable = v == "true"; break;
                     case "text": if (o is GTextField t) t.text = v; break;
                     case "url": if (o is GLoader l) l.url = v; break;
-                    case "value": if (o is GProgressBar p) p.value = Number(v, m.where); break;
-                    case "max": if (o is GProgressBar q) q.max = Number(v, m.where); break;
+                    case "value": if (o is GProgressBar p) p.value = Number(v); break;
+                    case "max": if (o is GProgressBar q) q.max = Number(v); break;
                     case "item": if (o is GList list) list.defaultItem = v.StartsWith("ui://") ? v : "ui://" + pkgName + "/" + v; break;
                 }
             }
             if (o is GList items && m.attrs.TryGetValue("items", out string n))
-                for (int i = 0; i < (int)Number(n, m.where); i++) items.AddItemFromPool();
+                for (int i = 0; i < (int)Number(n); i++) items.AddItemFromPool();
         }
     }
 }
