@@ -74,6 +74,7 @@ public class CameraPos : MonoBehaviour
             MainCamera.transform.localPosition = v * BezierCurve.easeOutQuad(current, height, time / CameraHeightChangeTime);
             yield return null;
         }
+        MainCamera.transform.localPosition = v * height;
     }
     public void ReviveAction(Vector2 p)
     {

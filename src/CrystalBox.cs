@@ -99,7 +99,7 @@ public class CrystalBox : MonoBehaviour
                 || nodeList[i].NType == GrassNode.NodeType.Grass)
                 grassNodeList.Add(nodeList[i]);
         }
-        if (grassNodeList.Count>3)
+        if (grassNodeList.Count>=3)
         {
             CrystalNodes = new GrassNode[3];
             // Each pick removes its tile from the list, so the three crystal tiles are always

@@ -198,15 +198,16 @@ public class DoubleShuriken : MonoBehaviour
             float angle = Vector2.Angle(vector, GetVector());
             float cross = Vector3.Cross(new Vector3(vector.x, 0, vector.y), new Vector3(GetVector().x, 0, GetVector().y)).y;
             angle = cross < 0 ? 360f - angle : angle;
-            // When the sign flips from negative to positive, the sweep has come back to its start
-            // direction, so a full 360 is reported for that frame.
-            if (foreCross < 0 && cross > 0)
+            // The sign also flips at the half turn, where the angle is near 180. A flip from
+            // negative to positive near the start direction means the sweep has come back to it,
+            // so a full 360 is reported for that frame.
+            if (foreCross < 0 && cross > 0 && angle < 90f)
             {
                 angle = 360f;
             }
-            // A flip from positive to negative is the start line being crossed the other way, so
-            // the sweep is reported as 0.
-            if (foreCross > 0 && cross < 0)
+            // A flip from positive to negative near the start direction is the start line being
+            // crossed the other way, so the sweep is reported as 0.
+            if (foreCross > 0 && cross < 0 && angle > 270f)
             {
                 angle = 0f;
             }
@@ -219,7 +220,7 @@ public class DoubleShuriken : MonoBehaviour
                 ChangeDirection();
                 // Reversing restarts the sweep from the current rope direction, which resets
                 // vector and foreCross.
-                SetCutStatue();
+                SetCutStatue(isInBuff ? BuffRopeLength : RopeLength);
                 isNeedChangDirection = false;
             }
         }
@@ -519,6 +520,8 @@ public class DoubleShuriken : MonoBehaviour
     /// </summary>
     internal void Die()
     {
+        // Stops a running buff, which would otherwise restore the spin and cutting afterwards.
+        StopAllCoroutines();
         isEnd = true;
         isStartCut = false;
         rotationSpeed = 0;
@@ -535,6 +538,7 @@ public class DoubleShuriken : MonoBehaviour
     /// </summary>
     internal void End()
     {
+        StopAllCoroutines();
         isEnd = true;
         isStartCut = false;
         rotationSpeed = 0;

@@ -22,13 +22,14 @@ public class EffectStoneNode : ENode {
         float length = Vector2.Distance(GrassPos, Origin);
 
         // Half the stone's angular width in degrees: radius 1 at distance 2 gives 30, so an angle
-        // of 90 gives edges at 120 and 60, each wrapped into the 0 to 360 range.
+        // of 90 gives edges at 120 and 60. An edge past 0 or 360 is held there, since the sweep
+        // already covers the stone from its start.
         float sin1 = Mathf.Asin(radius / length)*180/3.1415f;
 
         angle1 = angle + sin1 ;
-        if (angle1 > 360) angle1 -= 360;
+        if (angle1 > 360) angle1 = 360;
         angle2 = angle - sin1 ;
-        if (angle2 < 0) angle2 += 360;
+        if (angle2 < 0) angle2 = 0;
     }
 
     

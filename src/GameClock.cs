@@ -526,8 +526,8 @@ public class GameClock : SingletonObj<GameClock>
                     yield return null;
                 }
                 // Decrementing before placing means a box is counted as used as soon as its slot
-                // is found.
-                count -= 1;
+                // is found. The count is read again, since boxes may have been granted meanwhile.
+                count = DataManger.Instance.GetInt(DataManger.DataKey.ShurikenBoxCount, 0) - 1;
                 DataManger.Instance.SetInt(DataManger.DataKey.ShurikenBoxCount,count);
                 Slot slot = mergeHelper.FindEmpty();
                 ShurikenData data = new ShurikenData();

@@ -31,6 +31,11 @@ public class GoldRain : MonoBehaviour
 
     }
 
+    public void OnDestroy()
+    {
+        GameClock.EaringsUpTimeOut -= StopEff;
+    }
+
     public void PlayEff()
     {
         Rain.gameObject.SetActive(true);

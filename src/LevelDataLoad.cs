@@ -16,7 +16,8 @@ public class LevelDataLoad
     /// <returns></returns>
     public static List<LevelData> DeserializeMethod()
     {
-        if (Application.platform == RuntimePlatform.Android)
+        // On Android the streaming assets sit inside the package, which only a web request can read.
+        if (Application.platform != RuntimePlatform.Android)
         {
             FileStream fs = new FileStream(SavePath + "/levels.dat", FileMode.Open);//StreamingAssets
             BinaryFormatter bf = new BinaryFormatter();
@@ -32,6 +33,7 @@ public class LevelDataLoad
                 //Do Nothing.
             }
             MemoryStream bstream = new MemoryStream(filedata.bytes);
+            filedata.Dispose();
             BinaryFormatter bf = new BinaryFormatter();
             var ret = bf.Deserialize(bstream) as List<LevelData>;
             bstream.Close();

@@ -670,7 +670,7 @@ public class Main : View
 			int gap = maxR - Shurikens[i].level + 1;
 			if(gap > 10)
 			{
-				break;
+				continue;
 			}
 			count += Mathf.Pow(0.5f, gap);
 			if(count > 1)

@@ -147,8 +147,8 @@ public class MainCamera : SingletonObject<MainCamera>
 
     /// <summary>
     /// Eases field of view and tilt from their current values to the preset for the chosen type
-    /// over CameraHeightChangeTime. The field of view is set exactly afterwards, because the last
-    /// frame's progress can pass 1.
+    /// over CameraHeightChangeTime. The field of view and tilt are set exactly afterwards, because
+    /// the last frame's progress can pass 1.
     /// </summary>
     IEnumerator changeFov()
     {
@@ -167,6 +167,7 @@ public class MainCamera : SingletonObject<MainCamera>
             yield return null;
         }
         Camera.camera.fieldOfView = end;
+        Camera.transform.localEulerAngles = new Vector3(rotateEnd, 45, 0f);
     }
 
 
@@ -192,6 +193,7 @@ public class MainCamera : SingletonObject<MainCamera>
             Camera.transform.localPosition = v * BezierCurve.easeOutQuad(current, height, time / CameraHeightChangeTime);
             yield return null;
         }
+        Camera.transform.localPosition = v * height;
     }
 
     /// <summary>
@@ -213,6 +215,7 @@ public class MainCamera : SingletonObject<MainCamera>
             Camera.transform.localPosition = v * BezierCurve.easeOutQuad(current, height, time / CameraHeightChangeTime);
             yield return null;
         }
+        Camera.transform.localPosition = v * height;
 
     }
 

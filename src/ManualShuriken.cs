@@ -201,7 +201,6 @@ public class ManualShuriken : MonoBehaviour
 		if (SingletonObj<SquareManger>.Instance.isInCutting)
 		{
 			this.Appear();
-			base.StartCoroutine(this.PlayBoom());
 		}
 		else
 		{

@@ -666,7 +666,7 @@ public class MergeHelper
 
         Trash.StopScaleAction();
         isInDrag = false;
-        if (GRoot.inst.touchTarget.name == "turn" || GRoot.inst.touchTarget.name == "BTMain_UFO_1")
+        if (GRoot.inst.touchTarget != null && (GRoot.inst.touchTarget.name == "turn" || GRoot.inst.touchTarget.name == "BTMain_UFO_1"))
         {
             if (!isOnSquare)
             {

@@ -148,11 +148,11 @@ public class SoundManager : MangerBase<SoundManager>
             return;
         }
 
-        if (UIManger.Instance.IsInLoading)
+        if (UIManger.Instance.IsInLoading || false == DataManger.Instance.GetBool(DataManger.DataKey.SoundSwitch, true))
+        {
+            effects.Clear();
             return;
-
-        if (false == DataManger.Instance.GetBool(DataManger.DataKey.SoundSwitch, true))
-            return;
+        }
 
         for (int i = 0; i < effects.Count;i++ )
         {
@@ -241,13 +241,15 @@ public class SoundManager : MangerBase<SoundManager>
 
             currentMusic = allMusics[name] as AudioSource;
             currentMusic.loop = true;
-            StartCoroutine(FadeIn(currentMusic));
+            StartCoroutine(FadeIn(currentMusic, delay));
         }
         
     }
 
-    public IEnumerator FadeIn(AudioSource source)
+    public IEnumerator FadeIn(AudioSource source, float delay = 0)
     {
+        if (delay > 0)
+            yield return new WaitForSeconds(delay);
         source.volume = 0;
         source.Play();
 

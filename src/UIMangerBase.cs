@@ -150,6 +150,7 @@ public class UIMangerBase<IT> : MonoBehaviour where IT : UIMangerBase<IT>
         }
         else
         {
+            cp.Close();
             for (int i = ShowList.Count - 1; i >= 0; i--)
             {
                 cp = AllUIs[ShowList[i]];
@@ -214,6 +215,7 @@ public class UIMangerBase<IT> : MonoBehaviour where IT : UIMangerBase<IT>
             if (AllUIs.ContainsKey(next))
             {
                 PageBase npage = AllUIs[next];
+                if (npage.GetPageType() == "View") ShowList.ForEach(page => AllUIs[page].Close());
                 ShowList.Clear();
                 if (npage.GetPageType() == "Dialog")
                 {

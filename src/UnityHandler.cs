@@ -73,17 +73,17 @@ public class UnityHandler : MonoBehaviour
 
     public void Handle(string message)
     {
+        Message m = GetMessage(message);
         if (onHandle != null)
         {
-            Message m = GetMessage(message);
             onHandle(GetMessage(message));
+        }
 
-            if (m == Message.onResume)
+        if (m == Message.onResume)
+        {
+            if (onResume != null)
             {
-                if (onResume != null)
-                {
-                    onResume();
-                }
+                onResume();
             }
         }
     }

@@ -225,16 +225,19 @@ public class VMission : Dialog
         if (TaskStatistic.CheckNeedRefreshReward())
         {
             TaskStatistic.InitReward();
+            RewardTask1.SetTask(TaskStatistic.Reward1);
+            RewardTask2.SetTask(TaskStatistic.Reward2);
+            RewardTask3.SetTask(TaskStatistic.Reward3);
+            TaskRewardProText1.text = RewardTask1.Task.condition_count + "";
+            TaskRewardProText2.text = RewardTask2.Task.condition_count + "";
+            TaskRewardProText3.text = RewardTask3.Task.condition_count + "";
             var progress = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress); //任务完成进度
+            progress = Mathf.Clamp(progress, 0, RewardTask3.Task.condition_count);
             this.TaskRewardPro.value = progress * 100f / RewardTask3.Task.condition_count; //任务完成百分比
 
             this.TaskRewardProPoint1.GetController("c1").selectedIndex = progress >= RewardTask1.Task.condition_count ? 1 : 0;
             this.TaskRewardProPoint2.GetController("c1").selectedIndex = progress >= RewardTask2.Task.condition_count ? 1 : 0;
             this.TaskRewardProPoint3.GetController("c1").selectedIndex = progress >= RewardTask3.Task.condition_count ? 1 : 0;
-
-            RewardTask1.SetTask(TaskStatistic.Reward1);
-            RewardTask2.SetTask(TaskStatistic.Reward2);
-            RewardTask3.SetTask(TaskStatistic.Reward3);
 
             var RefreshCount = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardRefreshCount);
             DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardRefreshCount, RefreshCount + 1);

@@ -151,6 +151,23 @@ public class MainTests
         Game.Wait(GameParameter.FreeShurikenTimeMax);
         Assert.True(Knife(3) > 0);
         Assert.Empty(PlayerLoop.Errors);
+
+        // boxes granted while one waits for a slot on a full board are kept
+        Boot(1, 5, "0|0", "5 1 1 1", ("ShurikenBoxCount", 1));
+        Game.Wait(2);
+        VRewardPropup popup = Game.UI<VRewardPropup>();
+        popup.SetRewardList(VRewardPropup.RewardType.RewardBox, 2, Main.SenderType.Daily);
+        popup.HandleRewardList();
+        UIManger.Instance.Show<VRewardPropup>();
+        Game.Wait(1);
+        Game.Click("Popup/n0");
+        Game.Wait(1);
+        Assert.Equal(3, Data.GetInt(DataManger.DataKey.ShurikenBoxCount));
+        Game.Drag("Main/MainSlot/3/DartsIcon", "Main/MainSlot/2/DartsIcon");
+        Game.Wait(2);
+        Assert.True(Slots[3].isShowBox);
+        Assert.Equal(2, Data.GetInt(DataManger.DataKey.ShurikenBoxCount));
+        Assert.Empty(PlayerLoop.Errors);
     }
 
     [Fact]

@@ -132,7 +132,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads a local file (the only use the game makes of it).</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -142,6 +142,7 @@ namespace UnityEngine
         public bool isDone => true;
         public byte[] bytes { get; private set; }
         public string text => Encoding.UTF8.GetString(bytes);
+        public void Dispose() { }
     }
 
     public class WWWForm { }
