@@ -76,7 +76,7 @@ public class UnityHandler : MonoBehaviour
         Message m = GetMessage(message);
         if (onHandle != null)
         {
-            onHandle(GetMessage(message));
+            onHandle(m);
         }
 
         if (m == Message.onResume)
