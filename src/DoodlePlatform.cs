@@ -88,11 +88,10 @@ public class DoodlePlatform
 	{
 		// Only the Windows editor is checked. Other desktop editors still try the native call,
 		// fail, and return false.
-		bool flag = Application.platform == RuntimePlatform.WindowsEditor;
-		bool flag2;
-		if (flag)
+		bool result;
+		if (Application.platform == RuntimePlatform.WindowsEditor)
 		{
-			flag2 = true;
+			result = true;
 		}
 		else
 		{
@@ -107,20 +106,19 @@ public class DoodlePlatform
 			{
 				Logger.D(ex);
 			}
-			flag2 = false;
+			result = false;
 		}
-		return flag2;
+		return result;
 	}
 
 	public static bool IsInterstitialAdsReady()
 	{
 		// Unlike IsVideoAdsReady, the Windows editor answer here is false, so interstitials always
 		// look unavailable in that editor.
-		bool flag = Application.platform == RuntimePlatform.WindowsEditor;
-		bool flag2;
-		if (flag)
+		bool result;
+		if (Application.platform == RuntimePlatform.WindowsEditor)
 		{
-			flag2 = false;
+			result = false;
 		}
 		else
 		{
@@ -133,9 +131,9 @@ public class DoodlePlatform
 			{
 				Logger.D(ex);
 			}
-			flag2 = false;
+			result = false;
 		}
-		return flag2;
+		return result;
 	}
 
 	public static bool IsBilingReady()
