@@ -203,7 +203,7 @@ public class VUpgrade : Dialog
             }
 
 
-            if (BuffLv < 10)
+            if (BuffLv < GameParameter.MaxBuffLV)
             {
                 price = new BigNumber();
                 price.SetNumber(NextBuff.item_price, NextBuff.price_unit);
@@ -237,7 +237,7 @@ public class VUpgrade : Dialog
             {
                 List.AddItemFromPool("ui://qf7u6hrxj2huc2");
             }
-            for (; j < 10; j++)
+            for (; j < GameParameter.MaxBuffLV; j++)
             {
                 List.AddItemFromPool("ui://qf7u6hrxj2huc3");
             }
@@ -245,7 +245,7 @@ public class VUpgrade : Dialog
 
         public void RefreshBtn(BigNumber allGold)
         {
-            if (BuffLv >= 10) return;
+            if (BuffLv >= GameParameter.MaxBuffLV) return;
 
             if (allGold.IsBiggerThan(price))
             {
@@ -261,7 +261,7 @@ public class VUpgrade : Dialog
 
         public bool CheckCanBuy(BigNumber allGold)
         {
-            return BuffLv < 10 && allGold.IsBiggerThan(price);
+            return BuffLv < GameParameter.MaxBuffLV && allGold.IsBiggerThan(price);
         }
 
         public void Buy()
