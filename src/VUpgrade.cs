@@ -83,10 +83,10 @@ public class VUpgrade : Dialog
         }
 
         BigNumber gold = DataManger.Instance.GetBigNumber(DataManger.DataKey.Gold);
-        bool boo = DataManger.Instance.GetBool(DataManger.DataKey.UpgradeShow, true);
-        if (KnifeDiscount != null && KnifeDiscount.CheckCanBuy(gold) && boo) return true;
-        if (EarningsUp != null && EarningsUp.CheckCanBuy(gold) && boo) return true;
-        if (OfflineEarningUp != null && OfflineEarningUp.CheckCanBuy(gold) && boo) return true;
+        bool upgradeShow = DataManger.Instance.GetBool(DataManger.DataKey.UpgradeShow, true);
+        if (KnifeDiscount != null && KnifeDiscount.CheckCanBuy(gold) && upgradeShow) return true;
+        if (EarningsUp != null && EarningsUp.CheckCanBuy(gold) && upgradeShow) return true;
+        if (OfflineEarningUp != null && OfflineEarningUp.CheckCanBuy(gold) && upgradeShow) return true;
 
         return false;
     }
