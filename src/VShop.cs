@@ -49,8 +49,8 @@ public class VShop : Dialog
         List.RemoveChildren();
         List.scrollItemToViewOnClick = false;
         List.RemoveChildren();
-        var shuriken = DataManger.Instance.GetInt(DataManger.DataKey.MaxShurikenLevel, 1, 0);
-        var info = DataHelper.Instance.FindShuriken(shuriken);
+        var maxShurikenLevel = DataManger.Instance.GetInt(DataManger.DataKey.MaxShurikenLevel, 1, 0);
+        var info = DataHelper.Instance.FindShuriken(maxShurikenLevel);
         QuickBuyLv = info.can_buy_level;
 
         for (var i = 1; i <= MaxLv; i = i + 2)
