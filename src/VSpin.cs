@@ -22,7 +22,7 @@ public class VSpin : Dialog
 
 	private Controller controller;
 
-	private GTextField AdCount;
+	private GTextField AdCountText;
 
 
 	private static float SpinTime = 6f;
@@ -49,7 +49,7 @@ public class VSpin : Dialog
 
 		WatchADBtn = FindObject("SpinBTWatchADS").asButton;
 		WatchADBtn.onClick.Add(WatchAD);
-		AdCount = WatchADBtn.GetChild("BTSpin_WatchADS_t").asTextField;
+		AdCountText = WatchADBtn.GetChild("BTSpin_WatchADS_t").asTextField;
 
 		DiamondBuyBtn = FindObject("SpinBTJewel").asButton;
 		DiamondBuyBtn.onClick.Add(BuySpin);
@@ -127,7 +127,7 @@ public class VSpin : Dialog
 		}
 		else
 		{
-			AdCount.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
+			AdCountText.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
 		}
 
 		if (InitPos == 0f)
@@ -159,7 +159,7 @@ public class VSpin : Dialog
 		}
 		else
 		{
-			AdCount.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
+			AdCountText.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
 		}
 	}
 
@@ -212,7 +212,7 @@ public class VSpin : Dialog
 			setBtnState(!DoodlePlatform.IsVideoAdsReady());
 		}
 
-		AdCount.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
+		AdCountText.text = "DRAW (" + adCount + "/" + GameParameter.SpinADMaxCount + ")";
 
 		StartCoroutine(Spin(offset));
 
