@@ -29,7 +29,7 @@ public class VSpin : Dialog
 	public static string[] urls = new string[]{ "ui://qf7u6hrxk5tefx", "ui://qf7u6hrxk5tefv", "ui://qf7u6hrxk5tefu", "ui://qf7u6hrxk5teft", "ui://qf7u6hrxk5tefz", "ui://qf7u6hrxk5tefy" };
 
 	public float InitPos;
-	public float PerCellWeight;
+	public float PerCellWidth;
 
 	private Transition lightAction;
 	public int Index = 1;
@@ -132,9 +132,9 @@ public class VSpin : Dialog
 
 		if (InitPos == 0f)
 		{
-			PerCellWeight = 130 + spinList.columnGap;
+			PerCellWidth = 130 + spinList.columnGap;
 			InitPos = spinList.scrollPane.posX - spinList.viewWidth / 2f + 65;
-			InitPos = (int)InitPos % (int)(PerCellWeight * 6);
+			InitPos = (int)InitPos % (int)(PerCellWidth * 6);
 		}
 		spinList.scrollPane.SetPosX(InitPos,false);
 		Index = 1;
@@ -193,7 +193,7 @@ public class VSpin : Dialog
 
 		CurrentReward = AdRewards[rewardIndex - 1];
 
-		float offset = (rewardIndex + 6 - Index) * PerCellWeight;
+		float offset = (rewardIndex + 6 - Index) * PerCellWidth;
 		Index = rewardIndex;
 
 		int adCount = DataManger.Instance.GetInt(DataManger.DataKey.SpinAdTimes, GameParameter.SpinADMaxCount);
@@ -244,7 +244,7 @@ public class VSpin : Dialog
 
 			CurrentReward = DiamondRewards[rewardIndex - 1];
 
-			float offset = (rewardIndex + 6 - Index) * PerCellWeight;
+			float offset = (rewardIndex + 6 - Index) * PerCellWidth;
 			Index = rewardIndex;
 
 			StartCoroutine(Spin(offset));
@@ -262,7 +262,7 @@ public class VSpin : Dialog
 		isInSpinning = true;
 		BackLock = true;
 		float start = spinList.scrollPane.posX;
-		float end = start + length + 6 * PerCellWeight * 3;
+		float end = start + length + 6 * PerCellWidth * 3;
 
 		float actionstart = 1;
 		float actionEnd = 10;
@@ -288,7 +288,7 @@ public class VSpin : Dialog
 			yield return null;
 		}
 
-		spinList.scrollPane.SetPosX(InitPos + (Index - 1) * PerCellWeight, false);
+		spinList.scrollPane.SetPosX(InitPos + (Index - 1) * PerCellWidth, false);
 		SingletonObj<SoundManager>.Instance.StopSoundLoop("spin");
 		yield return new WaitForSeconds(0.5f);
 

@@ -154,7 +154,7 @@ public class DialogTests
         jalriNor.Excel.Reward row = DataHelper.Instance.FindSpinReward(table)[spin.Index - 1];
         Game.Wait(6.7f);
         var list = spin.Self.GetChild("n12").asList;
-        int centre = (int)Math.Floor((list.scrollPane.posX + list.viewWidth / 2) / spin.PerCellWeight);
+        int centre = (int)Math.Floor((list.scrollPane.posX + list.viewWidth / 2) / spin.PerCellWidth);
         Assert.Equal(spin.Index - 1, (centre % 6 + 6) % 6);
         Assert.Equal(VSpin.urls[spin.Index - 1], list.GetChildAt(spin.Index - 1).asCom.GetChild("n4").asLoader.url);
         return row;
