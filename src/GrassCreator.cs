@@ -39,8 +39,8 @@ public class GrassCreator
         jalriNor.Excel.Grass Selected = manger.WhichGrass();
         int Count = 1;
 
-        bool IsOdd = side % 2 == 0; //是否是偶数边长，决定是否有偏移
-        int Offset = IsOdd ? side / 2 : (side - 1) / 2; //中心偏移量，整体居中
+        bool IsEven = side % 2 == 0; //是否是偶数边长，决定是否有偏移
+        int Offset = IsEven ? side / 2 : (side - 1) / 2; //中心偏移量，整体居中
 
         for (int i = 0; i < side; i++)
         {
@@ -59,9 +59,9 @@ public class GrassCreator
                 {
                     grass = GameObject.Instantiate(grassesPrefab[(IsBright ? Selected.grass_order * 2 - 1 : Selected.grass_order * 2) - 1]) as GameObject;
                 }
-                grass.transform.position = new Vector3(IsOdd ? j - Offset + 0.5f : j - Offset,//奇数和偶数位置有偏差
+                grass.transform.position = new Vector3(IsEven ? j - Offset + 0.5f : j - Offset,//奇数和偶数位置有偏差
                                                         0,
-                                                        IsOdd ? Offset - i - 0.5f : Offset - i);
+                                                        IsEven ? Offset - i - 0.5f : Offset - i);
                 grass.name = "Square" + (Count);
                 grass.transform.parent = root.transform;
                 grass.GetComponent<GrassSquare>().SetGrassData(Selected);
