@@ -92,14 +92,14 @@ public class Grid
 		isEven=(side%2==0);
 
         grid = new NodeItem[w, h];
-		// Half the side in cells. With side 3, _wall is 1, so [0,0] sits at (-1,0,1) and [2,2] at
-		// (1,0,-1); with side 4, _wall is 2 and [0,0] sits at (-1.5,0,1.5).
-		int _wall=isEven?w/2:(w - 1) / 2;
+		// Half the side in cells. With side 3, offset is 1, so [0,0] sits at (-1,0,1) and [2,2] at
+		// (1,0,-1); with side 4, offset is 2 and [0,0] sits at (-1.5,0,1.5).
+		int offset=isEven?w/2:(w - 1) / 2;
 		for (int i = 0; i < w; i++)
 		{
 			for (int j = 0; j < h; j++)
 			{
-                Vector3 pos = new Vector3(isEven?j-_wall+0.5f:j-_wall, 0, isEven?_wall-i-0.5f:_wall-i);
+                Vector3 pos = new Vector3(isEven?j-offset+0.5f:j-offset, 0, isEven?offset-i-0.5f:offset-i);
                 grid[i, j] = new NodeItem(true, pos, i, j);
             }
         }
@@ -150,20 +150,20 @@ public class Grid
 	}
     public NodeItem getItem(Vector3 position)
     {
-		int _wall=isEven?w/2:(w - 1) / 2;
+		int offset=isEven?w/2:(w - 1) / 2;
         float z = position.z;
         float x = position.x;
 		if(isEven)
 		{
 			// Inverts the constructor's mapping. With side 4, position (-1.5,_,1.5) gives row
 			// round(2-1.5-0.5)=0 and column 0.
-			z = Mathf.RoundToInt(_wall-z-0.5f);
-			x = Mathf.RoundToInt(_wall+x-0.5f);
+			z = Mathf.RoundToInt(offset-z-0.5f);
+			x = Mathf.RoundToInt(offset+x-0.5f);
 		}
 		else
 		{
-			z = Mathf.RoundToInt(_wall-z);
-			x = Mathf.RoundToInt(_wall+x);
+			z = Mathf.RoundToInt(offset-z);
+			x = Mathf.RoundToInt(offset+x);
 		}
 		
         // Clamping sends any position beyond the edge to the nearest edge cell, so this never
