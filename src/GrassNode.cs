@@ -3,7 +3,7 @@
  * position and the scene object it spawns (grass, a pooled stone or a crystal box). A blade hit
  * enters through Cut. Cut first collects any attached Crystal. It then damages the grass square or
  * crystal box, shows a pooled HP bar when a hit leaves more than 75 points, and passes later hits
- * to that bar. When the count reaches zero, Cut calls CutDown, which marks the cell cleared and,
+ * to that bar. When the HP reaches zero, Cut calls CutDown, which marks the cell cleared and,
  * for grass, counts progress and plays a sound. Reset readies the cell for another round, and
  * Clear hands its objects back to the pools.
  */
@@ -185,26 +185,26 @@ public class GrassNode
             }
             if (crystalBox != null)
             {
-                int count = crystalBox.Cut();
+                int hp = crystalBox.Cut();
                 // The bar is created only when a hit leaves more than 75 points: a hit leaving 80
                 // shows a bar set to 80, one leaving 60 shows none.
                 if (HPBar == null)
                 {
-                    if(count > 75)
+                    if(hp > 75)
                     {
                         GameObject g = SingletonObj<PoolManger>.Instance.GrassHpPool.Get();
                         g.transform.position = CrystalB.transform.position + new Vector3(0, 1, 0);
                         HPBar = g.GetComponent<GrassHP>();
                         HPBar.SetNode(this);
-                        HPBar.SetHP(count);               
+                        HPBar.SetHP(hp);               
                         HPBar.Show();
                     }
                 }
                 else
                 {
-                    HPBar.Cut(count);                    
+                    HPBar.Cut(hp);                    
                 }
-                if (count <= 0)
+                if (hp <= 0)
                 {
                     // The reference is dropped before CutDown so a later Clear won't recycle this
                     // bar.
@@ -221,25 +221,25 @@ public class GrassNode
             }
             if (grassSquare != null)
             {
-                int count = grassSquare.Cut(shuriken);
+                int hp = grassSquare.Cut(shuriken);
                 if (HPBar == null)
                 {
                    
-                    if (count > 75)
+                    if (hp > 75)
                     {
                         GameObject g = SingletonObj<PoolManger>.Instance.GrassHpPool.Get();
                         g.transform.position = Grass.transform.position + new Vector3(0, 1, 0);
                         HPBar = g.GetComponent<GrassHP>();
                         HPBar.SetNode(this);
-                        HPBar.SetHP(count);
+                        HPBar.SetHP(hp);
                         HPBar.Show();
                     }
                 }
                 else
                 {
-                    HPBar.Cut(count);
+                    HPBar.Cut(hp);
                 }
-                if (count <= 0)
+                if (hp <= 0)
                 {
                     HPBar = null;
                     CutDown();
