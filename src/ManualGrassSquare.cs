@@ -41,10 +41,10 @@ public class ManualGrassSquare : MonoBehaviour
 		if (this.particle == null)
 		{
 			GameObject original = Resources.Load("Prefab/Particle/GrassParticle/Eff_grass" + lv) as GameObject;
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			this.particle = gameObject.GetComponent<ParticleSystem>();
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = new Vector3(0f, 0.75f, 0f);
+			GameObject particleObject = UnityEngine.Object.Instantiate(original) as GameObject;
+			this.particle = particleObject.GetComponent<ParticleSystem>();
+			particleObject.transform.parent = base.transform;
+			particleObject.transform.localPosition = new Vector3(0f, 0.75f, 0f);
 			this.particle.gameObject.SetActive(false);
 		}
 	}
