@@ -57,8 +57,7 @@ public class ManualGrassSquare : MonoBehaviour
 		// returns 99; the int cast truncates the percentage.
 		this.grassesLife.Minus(BigNumber.Times(damage, Time.deltaTime));
 		this.Grass.transform.localRotation = Quaternion.Euler(UnityEngine.Random.Range(-1f, 1f) * 5f, 0f, UnityEngine.Random.Range(-1f, 1f) * 5f);
-		BigNumber rhs = BigNumber.Division(this.grassesLife, this.allLife);
-		return (int)(rhs.TryGetDouble() * 100.0);
+		return (int)(BigNumber.Division(this.grassesLife, this.allLife).TryGetDouble() * 100.0);
 	}
 
 	public void CutDown()
