@@ -29,11 +29,11 @@ public class ManualGrassSquare : MonoBehaviour
 		GrassData = data;
 		this.Grass.layer = 8;
 		this.grassesLife = new BigNumber();
-		this.grassesLife.SetNumber((double)this.GrassData.grass_hp, this.GrassData.hp_unit);
+		this.grassesLife.SetNumber(this.GrassData.grass_hp, this.GrassData.hp_unit);
 		this.allLife = new BigNumber(this.grassesLife);
 		this.earning = new BigNumber();
-		this.earning.SetNumber((double)this.GrassData.grass_earnings, this.GrassData.earnings_unit);
-		this.GrassRhizome.transform.localEulerAngles = new Vector3(this.GrassRhizome.transform.localEulerAngles.x, (float)UnityEngine.Random.Range(0, 360), this.GrassRhizome.transform.localEulerAngles.z);
+		this.earning.SetNumber(this.GrassData.grass_earnings, this.GrassData.earnings_unit);
+		this.GrassRhizome.transform.localEulerAngles = new Vector3(this.GrassRhizome.transform.localEulerAngles.x, UnityEngine.Random.Range(0, 360), this.GrassRhizome.transform.localEulerAngles.z);
 		
 		this.GrassRhizome.SetActive(false);
 		// The effect is built only on the first call, so later calls with another lv keep the
