@@ -121,7 +121,7 @@ public class CrystalBox : MonoBehaviour
     }
     internal void Reset()
     {
-        time = 0.5f;
+        time = alltime;
         gameObject.SetActiveRecursively(true);
     }
 }
