@@ -31,8 +31,8 @@ public class AbnormitySquare : MonoBehaviour
 
     private void initShuriken()
     {
-        int shurikenLayer=DataManger.Instance.GetInt(DataManger.DataKey.MaxShurikenLevel, 1, 0);
-        this.Shuriken=SingletonObj<ShurikenManger>.Instance.CreateMiniGameShuriken(shurikenLayer);
+        int shurikenLevel=DataManger.Instance.GetInt(DataManger.DataKey.MaxShurikenLevel, 1, 0);
+        this.Shuriken=SingletonObj<ShurikenManger>.Instance.CreateMiniGameShuriken(shurikenLevel);
         this.Shuriken.gameObject.SetActive(false);
         // Needs a CameraTag cell; otherwise CameraNode is null and this line throws.
         this.Shuriken.gameObject.transform.position=this.Grid.CameraNode.pos+new Vector3(0,0.608f,ManualGameManger.OFFSET);
