@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SquareCreator
 {
-	int[] Side = new int[] {0, 0, 0,0,0,0, 1, 2, 3, 4, 5, 6};
+	int[] PrefabIndex = new int[] {0, 0, 0,0,0,0, 1, 2, 3, 4, 5, 6};
 	private GameObject[] squarePrefab;
 
 	public SquareCreator ()
@@ -19,6 +19,6 @@ public class SquareCreator
 
 	public GameObject CreateSquare (int side)
 	{
-		return GameObject.Instantiate (squarePrefab[Side[side - 1]]) as GameObject;
+		return GameObject.Instantiate (squarePrefab[PrefabIndex[side - 1]]) as GameObject;
 	}
 }
