@@ -47,7 +47,7 @@ public class GrassCreator
             bool ExchangeColor = i % 2 == 0;
             for (int j = 0; j < side; j++)
             {
-                bool IsBright = GrassManger.Type1 ? ExchangeColor : ((ExchangeColor ? j + 1 : j) % 2 == 0);
+                bool IsBright = GrassManger.StripeByRow ? ExchangeColor : ((ExchangeColor ? j + 1 : j) % 2 == 0);
                 //根据模式颜色顺序有所区别
                 GameObject grass = null;
                 if (manger.Debug)

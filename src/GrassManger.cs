@@ -21,7 +21,7 @@ public class GrassManger : SingletonObj<GrassManger>
     /// <summary>
     /// 亮暗草按行交替，否则按格交替
     /// </summary>
-    public static bool Type1;
+    public static bool StripeByRow;
 
     public override void Awake()
     {
