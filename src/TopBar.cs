@@ -44,15 +44,15 @@ public class TopBar
 		if (immediately)
 		{
 			main.StopExpAction();
-			LevelBar.fillAmount = (float)exp * 1f / (float)levelData.level_exp;
+			LevelBar.fillAmount = (float)exp / levelData.level_exp;
 		}
 		else
 		{
-			main.PlayExpAction(LevelBar, (float)exp * 1f / (float)levelData.level_exp, 0.5f);
+			main.PlayExpAction(LevelBar, (float)exp / levelData.level_exp, 0.5f);
 		}
-		bool @bool = DataManger.Instance.GetBool(DataManger.DataKey.VIP, defaultValue: false);
+		bool isVIP = DataManger.Instance.GetBool(DataManger.DataKey.VIP, defaultValue: false);
 		ShurikenManger.MaxShurikenCut = levelData.max_knife;
-		Main.MaxLocation = ((!@bool) ? levelData.knife_slot : (levelData.knife_slot + 1));
+		Main.MaxLocation = ((!isVIP) ? levelData.knife_slot : (levelData.knife_slot + 1));
 	}
 
 	public void AddExp(int e)
@@ -61,7 +61,7 @@ public class TopBar
 		{
 			return;
 		}
-		bool flag = false;
+		bool levelUp = false;
 		exp += e;
 		while (exp >= levelData.level_exp)
 		{
@@ -73,12 +73,12 @@ public class TopBar
 			level++;
 			exp -= levelData.level_exp;
 			levelData = DataHelper.Instance.FindExpData(level);
-			flag = true;
+			levelUp = true;
 		}
 		DataManger.Instance.SetInt(DataManger.DataKey.Level, level);
 		DataManger.Instance.SetInt(DataManger.DataKey.Exp, exp);
-		Refresh(flag);
-		if (flag)
+		Refresh(levelUp);
+		if (levelUp)
 		{
 			UIMangerBase<UIManger>.Instance.DelayShow<VLevelUp>(1f);
 			if (!checkOutDay1())
@@ -92,10 +92,10 @@ public class TopBar
 
 	private bool checkOutDay1()
 	{
-		bool flag = DataManger.Instance.GetBool(DataManger.DataKey.Day1Out, defaultValue: false);
-		if (!flag)
+		bool day1Out = DataManger.Instance.GetBool(DataManger.DataKey.Day1Out, defaultValue: false);
+		if (!day1Out)
 		{
-			if (new TimeSpan(DateTime.UtcNow.Ticks - DataManger.Instance.GetDateTime(DataManger.DataKey.FirstInTime).Ticks).TotalDays >= 1.0)
+			if ((DateTime.UtcNow - DataManger.Instance.GetDateTime(DataManger.DataKey.FirstInTime)).TotalDays >= 1.0)
 			{
 				DataManger.Instance.SetBool(DataManger.DataKey.Day1Out, true);
 				return true;
