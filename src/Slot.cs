@@ -416,11 +416,11 @@ public class Slot
 	{
 		List<PlayerExp> list = DataHelper.Instance.FindAllExpData();
 		int count = list.Count;
-		bool @bool = DataManger.Instance.GetBool(DataManger.DataKey.VIP, defaultValue: false);
-		int num = ((!@bool) ? index : (index - 1));
+		bool isVIP = DataManger.Instance.GetBool(DataManger.DataKey.VIP, defaultValue: false);
+		int neededSlots = ((!isVIP) ? index : (index - 1));
 		for (int i = 0; i < list.Count; i++)
 		{
-			if (list[i].knife_slot >= num)
+			if (list[i].knife_slot >= neededSlots)
 			{
 				return i + 1;
 			}
