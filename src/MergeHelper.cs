@@ -403,13 +403,13 @@ public class MergeHelper
         {
             if (SingletonObj<TutorialManger>.Instance.Step == (int)TutorialManger.TutorialSteps.Merge1)
             {
-                tutorialDragEnd4(evt);
+                tutorialMergeDragEnd(evt);
                 return;
             }
             else if (SingletonObj<TutorialManger>.Instance.Step == (int)TutorialManger.TutorialSteps.Merge2 ||
               SingletonObj<TutorialManger>.Instance.Step == (int)TutorialManger.TutorialSteps.Merge3)
             {
-                tutorialDragEnd6(evt);
+                tutorialFieldDragEnd(evt);
                 return;
             }
         }
@@ -590,7 +590,7 @@ public class MergeHelper
     /// Merge1，直接合并进入下一步
     /// </summary>
     /// <param name="evt"></param>
-    void tutorialDragEnd4(EventContext evt)
+    void tutorialMergeDragEnd(EventContext evt)
     {
         if (CurrentDragOn != null)
         {
@@ -656,7 +656,7 @@ public class MergeHelper
     /// 教学中拖到场地上，放置飞镖后进入下一步
     /// </summary>
     /// <param name="evt"></param>
-    void tutorialDragEnd6(EventContext evt)
+    void tutorialFieldDragEnd(EventContext evt)
     {
         if (CurrentDragOn != null)
         {
