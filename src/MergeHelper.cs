@@ -490,7 +490,6 @@ public class MergeHelper
                         main.Shurikens.Remove(CurrentDrag.data);
                         CurrentDrag.RemoveData();
 
-                        ItemInfo item = DataHelper.Instance.FindShuriken(slot.data.level);
                         List.apexIndex = slot.index - 1;
                         slot.data.level++;
                         slot.Refresh();
@@ -512,12 +511,10 @@ public class MergeHelper
                             {
                                 jalriNor.Cs.SingletonYx<FlurryLogger>.Instance.Day1Knife("knife_" + slot.data.level);
                             }
-                            ItemInfo temp = DataHelper.Instance.FindShuriken(slot.data.level);
-                            SingletonObj<ShurikenManger>.Instance.SpeedCutter.SetProperty(temp);
+                            SingletonObj<ShurikenManger>.Instance.SpeedCutter.SetProperty(DataHelper.Instance.FindShuriken(slot.data.level));
                         }
 
-                        ItemInfo k = DataHelper.Instance.FindShuriken(slot.data.level);
-                        main.AddExp(k.merge_exp);
+                        main.AddExp(DataHelper.Instance.FindShuriken(slot.data.level).merge_exp);
                         main.SaveShurikens();
                     }
                     else if (foreData.level == GameParameter.MaxShurikenLV)
@@ -615,7 +612,6 @@ public class MergeHelper
                     main.Shurikens.Remove(CurrentDrag.data);
                     CurrentDrag.RemoveData();
 
-                    ItemInfo item = DataHelper.Instance.FindShuriken(slot.data.level);
                     List.apexIndex = slot.index - 1;
                     slot.data.level++;
                     slot.Refresh();
@@ -631,8 +627,7 @@ public class MergeHelper
                         DataManger.Instance.SetBool(DataManger.DataKey.UpgradeShow, true);
                     }
 
-                    ItemInfo k = DataHelper.Instance.FindShuriken(slot.data.level);
-                    main.AddExp(k.merge_exp);
+                    main.AddExp(DataHelper.Instance.FindShuriken(slot.data.level).merge_exp);
                     main.SaveShurikens();
                     SingletonObj<TutorialManger>.Instance.Next();
                 }
