@@ -1067,17 +1067,17 @@ public class Main : View
 		{
 			return bestPrices[0];
 		}
-		double index = double.MaxValue;
+		double lowestRatio = double.MaxValue;
 		int result = 0;
 		int count = 0;
 		for(int i = bestPrices.Count - 1; i >= 0; i --)
 		{
-			double temp = 0;
+			double ratio = 0;
 			BestPrice current = bestPrices[i];
-			temp = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
-			if(temp < index)
+			ratio = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
+			if(ratio < lowestRatio)
 			{
-				index = temp;
+				lowestRatio = ratio;
 				result = i;
 			} 
 			count ++;
@@ -1095,25 +1095,25 @@ public class Main : View
 		{
 			return bestPrices[0];
 		}
-		double index = double.MaxValue;
+		double lowestRatio = double.MaxValue;
 		int result = 0;
 		int count = 0;
 		for(int i = bestPrices.Count - 1; i >= 0; i --)
 		{
-			double temp = 0;
+			double ratio = 0;
 			BestPrice current = bestPrices[i];
 			if(i > 0)
 			{
 				BestPrice last = bestPrices[i - 1];
-				temp = BigNumber.Division(current.Price, last.Price).TryGetDouble();
+				ratio = BigNumber.Division(current.Price, last.Price).TryGetDouble();
 			}
 			else
 			{
-				temp = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
+				ratio = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
 			}
-			if(temp < index)
+			if(ratio < lowestRatio)
 			{
-				index = temp;
+				lowestRatio = ratio;
 				result = i;
 			} 
 			count ++;
