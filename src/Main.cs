@@ -491,9 +491,9 @@ public class Main : View
 			if(Shurikens[i].isInSquare)
 			{
 				ItemInfo itemInfo = DataHelper.Instance.FindShuriken(Shurikens[i].level);
-				BigNumber b1 = new BigNumber().SetNumber(itemInfo.item_dmg, itemInfo.dmg_unit);
-				b1.Times(BuffManger.Instance.EarningsUp);
-				SecondGold.Add(b1);
+				BigNumber knifeGoldPerSec = new BigNumber().SetNumber(itemInfo.item_dmg, itemInfo.dmg_unit);
+				knifeGoldPerSec.Times(BuffManger.Instance.EarningsUp);
+				SecondGold.Add(knifeGoldPerSec);
 			}
 		}
 		if(SingletonObj<GameClock>.Instance.IsSpeedUp)
