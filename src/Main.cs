@@ -126,7 +126,7 @@ public class Main : View
 		AdFree,
 	}
 
-	public static int MaxLocation = 14;
+	public static int MaxLocation = GameParameter.MaxSlot;
 	int balloonPlayCount = 0;
 	Coroutine diamondScroll;
 	int startDiamond;
