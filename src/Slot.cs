@@ -136,7 +136,7 @@ public class Slot
 		if (!BoxAction.playing && !DropOff.playing)
 		{
 			BoxAction.Play(BoxActionEnd);
-			if (SingletonObj<TutorialManger>.Instance.Step == 3)
+			if (SingletonObj<TutorialManger>.Instance.Step == (int)TutorialManger.TutorialSteps.Basketball2)
 			{
 				SingletonObj<TutorialManger>.Instance.Next();
 			}
