@@ -24,7 +24,7 @@ public class PageBase : MonoBehaviour
     {
         if (Self == null && !string.IsNullOrEmpty(name))
         {
-            Self = UIPackage.CreateObject(UIManger.PageName, name).asCom;
+            Self = UIPackage.CreateObject(UIManger.PackageName, name).asCom;
         }
 
         if (Self == null)

@@ -16,7 +16,7 @@ public class UIManger : UIMangerBase<UIManger>
     public bool Inited = false;
     public bool IsInLoading = true;
     private string[] BannerView = { "VSpeed", "VOffline", "VLevelUp", "VUnlock","VRewardPropup","VUFO" };
-    public static string PageName = "plane";
+    public static string PackageName = "plane";
     public override void Init()
     {
 
