@@ -322,7 +322,7 @@ public class DoubleShuriken : MonoBehaviour
     public void Appear()
     {
         gameObject.SetActive(true);
-        Vector3 pos = SingletonObj<SquareManger>.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos + new Vector3(0, 0.57f, -200f);
+        Vector3 pos = SingletonObj<SquareManger>.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos + new Vector3(0, 0.57f, ManualGameManger.OFFSET);
         float y = pos.y;
         // Starts DROP_HEIGHT above the resting height; the coroutine bounces it down to y.
         transform.position = pos + new Vector3(0, DROP_HEIGHT, 0);

@@ -75,7 +75,7 @@ public class MainCamera : SingletonObject<MainCamera>
             Camera.camera.fieldOfView = GrassCutFOV;
         }else
         {
-            transform.position= SquareManger.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos+new Vector3(0,0,-200+CameraMoveLength);
+            transform.position= SquareManger.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos+new Vector3(0,0,ManualGameManger.OFFSET+CameraMoveLength);
             Camera.transform.localEulerAngles = DoubleGrassCutRotation;
             Camera.transform.localPosition = DoubleGrassCutCameraPos.normalized * 150;
             Camera.camera.fieldOfView = DoubleGrassCutFOV;
@@ -98,7 +98,7 @@ public class MainCamera : SingletonObject<MainCamera>
         float y = transform.position.y;
         float z = transform.position.z;
 
-        float endZ= SquareManger.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos.z - 200;
+        float endZ= SquareManger.Instance.CurrentAbnormitySquare.Grid.CameraNode.pos.z + ManualGameManger.OFFSET;
         while (time < CameraMoveTime)
         {
             time += Time.deltaTime;
