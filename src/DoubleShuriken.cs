@@ -342,7 +342,7 @@ public class DoubleShuriken : MonoBehaviour
         {
             time += Time.deltaTime;
             transform.position = new Vector3(transform.position.x,
-                    BezierCurve.easeOutBounce(y + 2, y, time / appearTime), transform.position.z);
+                    BezierCurve.easeOutBounce(y + DROP_HEIGHT, y, time / appearTime), transform.position.z);
             yield return null;
         }
         SingletonObj<SquareManger>.Instance.CurrentAbnormitySquare.CutOne(transform.position);
