@@ -81,7 +81,7 @@ public class ManualShuriken : MonoBehaviour
 	{
 		this.property = prop;
 		this.Level = this.property.item_level;
-		this.Damage.SetNumber((double)prop.item_dmg, prop.dmg_unit);
+		this.Damage.SetNumber(prop.item_dmg, prop.dmg_unit);
 		// Every blade spins at the shared maximum, whatever its item data says.
 		this.RotateSpeed = MaxRotateSpeed;
 		this.normalColor = this.translateColor(this.property.rgb_info);
@@ -244,7 +244,7 @@ public class ManualShuriken : MonoBehaviour
 		this.StartCoroutine(this.PlayBoom());
 		// Starts ShurikenDropHeight above resting height Y so appear can bounce it down onto the
 		// grass.
-		base.transform.position = new Vector3(base.transform.position.x, y + (float)ManualShuriken.ShurikenDropHeight, base.transform.position.z);
+		base.transform.position = new Vector3(base.transform.position.x, y + ManualShuriken.ShurikenDropHeight, base.transform.position.z);
 		this.StartCoroutine(this.appear(y));
 	}
 
@@ -260,7 +260,7 @@ public class ManualShuriken : MonoBehaviour
 		while (time <= this.appearTime)
 		{
 			time += Time.deltaTime;
-			base.transform.position = new Vector3(base.transform.position.x, BezierCurve.easeOutBounce((float)ManualShuriken.ShurikenDropHeight + y, y, time / this.appearTime), base.transform.position.z);
+			base.transform.position = new Vector3(base.transform.position.x, BezierCurve.easeOutBounce(ManualShuriken.ShurikenDropHeight + y, y, time / this.appearTime), base.transform.position.z);
 			scaleCurrent = BezierCurve.easeOutBounce(scaleStart, scaleEnd, time / this.appearTime);
 			base.transform.localScale = Vector3.one * scaleCurrent;
 			yield return null;
@@ -280,7 +280,7 @@ public class ManualShuriken : MonoBehaviour
 		// Ramp lasts half of appearTime, 0.25 s. The curve parameter falls from 1 to 0, and the
 		// speed is finally set to RotateSpeed exactly.
 		float time = this.appearTime / 2f;
-		float MaxSpeed = (float)this.RotateSpeed;
+		float MaxSpeed = this.RotateSpeed;
 		while (time > 0f)
 		{
 			time -= Time.deltaTime;
@@ -333,7 +333,7 @@ public class ManualShuriken : MonoBehaviour
 		while (time > 0f)
 		{
 			time -= Time.deltaTime;
-			this.realRotateSpeed = BezierCurve.linear(0f, (float)this.RotateSpeed, time / this.disappearTime);
+			this.realRotateSpeed = BezierCurve.linear(0f, this.RotateSpeed, time / this.disappearTime);
 			yield return null;
 		}
 		yield break;
@@ -377,7 +377,7 @@ public class ManualShuriken : MonoBehaviour
 		{
 			// Puts the blade back over the last land tile at resting height Y, shifted on z by
 			// ManualGameManger.OFFSET. With no land tile yet it stays put.
-			base.transform.position = this.lastGrassNode.pos + new Vector3(0f, ManualShuriken.Y, (float)ManualGameManger.OFFSET);
+			base.transform.position = this.lastGrassNode.pos + new Vector3(0f, ManualShuriken.Y, ManualGameManger.OFFSET);
 		}
 	}
 
