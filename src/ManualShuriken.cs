@@ -51,7 +51,7 @@ public class ManualShuriken : MonoBehaviour
 	/// <summary>
 	/// Size of the push-back speed set on an axis when the blade nears a fence.
 	/// </summary>
-	private float logits = 0.5f;
+	private float pushBackSpeed = 0.5f;
 	public bool CanMove;
 
 	public void OnEnable()
@@ -404,7 +404,7 @@ public class ManualShuriken : MonoBehaviour
 	/// <summary>
 	/// Starts from the raw touch direction and checks neighbours 4 to 7 of the tile under the
 	/// blade. If one is a fence within 1 unit and the blade heads toward it, that axis becomes
-	/// logits pointing away. With a fence at index 4 and x = -1, x becomes +0.5, so the blade
+	/// pushBackSpeed pointing away. With a fence at index 4 and x = -1, x becomes +0.5, so the blade
 	/// bounces instead of stopping.
 	/// </summary>
 	private void calculateVector()
@@ -414,21 +414,21 @@ public class ManualShuriken : MonoBehaviour
 		GrassNode[] eightBourhood = this.square.Grid.GetEightBourhood(this.square.Grid.GetItem(base.transform.position, false));
 		if (eightBourhood[4].NType == GrassNode.NodeType.Fence && shurPos.x - eightBourhood[4].x <= 1f && realVector.x < 0f)
 		{
-			realVector.x = this.logits;
+			realVector.x = this.pushBackSpeed;
 		}
 		if (eightBourhood[5].NType == GrassNode.NodeType.Fence && eightBourhood[5].x - shurPos.x <= 1f && realVector.x > 0f)
 		{
-			realVector.x = -this.logits;
+			realVector.x = -this.pushBackSpeed;
 		}
 		// The y checks compare the blade's z position with the neighbour's RealPos.y, while the x
 		// checks use the neighbour's x.
 		if (eightBourhood[6].NType == GrassNode.NodeType.Fence && shurPos.y - eightBourhood[6].RealPos.y <= 1f && realVector.y < 0f)
 		{
-			realVector.y = this.logits;
+			realVector.y = this.pushBackSpeed;
 		}
 		if (eightBourhood[7].NType == GrassNode.NodeType.Fence && eightBourhood[7].RealPos.y - shurPos.y <= 1f && realVector.y > 0f)
 		{
-			realVector.y = -this.logits;
+			realVector.y = -this.pushBackSpeed;
 		}
 	}
 
