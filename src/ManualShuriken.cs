@@ -104,15 +104,15 @@ public class ManualShuriken : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty(colorInfo))
 		{
-			string[] array = colorInfo.Split(new char[]
+			string[] rgb = colorInfo.Split(new char[]
 			{
 				','
 			});
-			if (array.Length == 3)
+			if (rgb.Length == 3)
 			{
-				float r = float.Parse(array[0]) / 255f;
-				float g = float.Parse(array[1]) / 255f;
-				float b = float.Parse(array[2]) / 255f;
+				float r = float.Parse(rgb[0]) / 255f;
+				float g = float.Parse(rgb[1]) / 255f;
+				float b = float.Parse(rgb[2]) / 255f;
 				return new Color(r, g, b);
 			}
 		}
