@@ -87,10 +87,10 @@ public class ManualShuriken : MonoBehaviour
 		this.normalColor = this.translateColor(this.property.rgb_info);
 		this.setColor(this.normalColor);
 		this.trailing.SetActive(false);
-		Transform transform = base.transform.FindChild("lizi_" + this.Level);
-		if (transform != null)
+		Transform tran = base.transform.FindChild("lizi_" + this.Level);
+		if (tran != null)
 		{
-			this.particle = transform.gameObject;
+			this.particle = tran.gameObject;
 			this.particle.SetActive(false);
 		}
 	}
