@@ -2,20 +2,20 @@ using UnityEngine;using FairyGUI;
 
 public class VCurtain : Dialog
 {
-    public Transition ToastAction;
+    public Transition CurtainAction;
 
     public override void InitItems()
     {
         base.InitItems();
 
-        ToastAction = Self.GetTransition("t0");
+        CurtainAction = Self.GetTransition("t0");
         Self.touchable = false;
     }
 
     public void ShowCurtain()
     {
-        if (ToastAction.playing) ToastAction.Stop();
-        ToastAction.Play(CurtainActionEnd);
+        if (CurtainAction.playing) CurtainAction.Stop();
+        CurtainAction.Play(CurtainActionEnd);
     }
 
     public void CurtainActionEnd()
