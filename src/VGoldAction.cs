@@ -23,10 +23,10 @@ public class VGoldAction : Dialog {
     }
     public override void SetContent() {
         base.SetContent();
-        GGraph From = FindObject("n0").asGraph;
-        GGraph To = FindObject("n1").asGraph;
-        diamondEnd = From.position;
-        GoldEnd = To.position;
+        GGraph diamondTarget = FindObject("n0").asGraph;
+        GGraph goldTarget = FindObject("n1").asGraph;
+        diamondEnd = diamondTarget.position;
+        GoldEnd = goldTarget.position;
     }
 
 
