@@ -183,12 +183,12 @@ public class VLevelUp : Dialog {
         public int Count;
         public string RewardType;
 
-        public NewItem(GComponent com, int count, string des) {
+        public NewItem(GComponent com, int count, string rewardType) {
             Name = com.GetChild("n4").asTextField;
             Icon = com.GetChild("n1").asLoader;
             Count = count;
-            RewardType = des;
-            switch (des) {
+            RewardType = rewardType;
+            switch (rewardType) {
                 case "Knife_Slot":
                     Name.text = "Knife Slot +1";
                     Icon.url = "ui://qf7u6hrxovei6r";
