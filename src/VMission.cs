@@ -314,13 +314,13 @@ public class VMission : Dialog
                 var RefreshCount = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardRefreshCount);
                 if (Task.reward_item == "Offline Earnings")
                 {
-                    var adde = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardOfflineEarnings);
-                    DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardOfflineEarnings, adde + Task.reward_count);
+                    var added = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardOfflineEarnings);
+                    DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardOfflineEarnings, added + Task.reward_count);
 
                     UIManger.Instance.UI<VRewardPropup>().SetUpgradeReward(VRewardPropup.RewardType.Up_Offline, Task.reward_count / 100f);
 
 
-                    if (adde == 0)
+                    if (added == 0)
                     {
                         var timeInterval = new TimeSpan((DateTime.UtcNow.Ticks - DataManger.Instance.GetDateTime(DataManger.DataKey.FirstInTime).Ticks));
                         FlurryLogger.Instance.TaskRewardFirst("task8_first_" + Mathf.CeilToInt((float)timeInterval.TotalDays));
@@ -333,13 +333,13 @@ public class VMission : Dialog
                 }
                 else if (Task.reward_item == "Earnings")
                 {
-                    var adde = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardEarnings);
-                    DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardEarnings, adde + Task.reward_count);
+                    var added = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardEarnings);
+                    DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardEarnings, added + Task.reward_count);
 
                     UIManger.Instance.UI<VRewardPropup>().SetUpgradeReward(VRewardPropup.RewardType.Up_Earnings, Task.reward_count / 100f);
 
 
-                    if (adde == 0)
+                    if (added == 0)
                     {
                         var timeInterval = new TimeSpan((DateTime.UtcNow.Ticks - DataManger.Instance.GetDateTime(DataManger.DataKey.FirstInTime).Ticks));
                         FlurryLogger.Instance.TaskRewardFirst("task25_first_" + Mathf.CeilToInt((float)timeInterval.TotalDays));
