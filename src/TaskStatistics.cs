@@ -166,13 +166,13 @@ public class TaskStatistics
 		Reward3 = new TaskReward(3);
 		for (int i = 1; i <= 4; i++)
 		{
-			int num = DataManger.Instance.GetInt(DataManger.DataKey.TaskType, 0, i);
-			if (num == 0)
+			int id = DataManger.Instance.GetInt(DataManger.DataKey.TaskType, 0, i);
+			if (id == 0)
 			{
 				RandomAllTask();
-				num = DataManger.Instance.GetInt(DataManger.DataKey.TaskType, 0, i);
+				id = DataManger.Instance.GetInt(DataManger.DataKey.TaskType, 0, i);
 			}
-			TaskType taskType = (TaskType)num;
+			TaskType taskType = (TaskType)id;
 			DailyTask dailyTask = new DailyTask(taskType, i);
 			Tasks[taskType] = dailyTask;
 			allTasks.Remove(dailyTask.Task);
@@ -203,13 +203,13 @@ public class TaskStatistics
 		allTasks = DataHelper.Instance.GetAllTasks();
 		for (int j = 1; j <= 4; j++)
 		{
-			int num = ((SingletonObj<TutorialManger>.Instance.Step == 12) ? GetOneTask(getLeftTask(isDailyRefresh: false), isDailyRefresh: false) : GetOneTask(getLeftTask(isDailyRefresh: true), isDailyRefresh: true));
-			RemoveTask(num);
-			TaskType taskType = (TaskType)num;
+			int id = ((SingletonObj<TutorialManger>.Instance.Step == 12) ? GetOneTask(getLeftTask(isDailyRefresh: false), isDailyRefresh: false) : GetOneTask(getLeftTask(isDailyRefresh: true), isDailyRefresh: true));
+			RemoveTask(id);
+			TaskType taskType = (TaskType)id;
 			DailyTask dailyTask = new DailyTask(taskType, j);
 			Tasks[taskType] = dailyTask;
 			allTasks.Remove(dailyTask.Task);
-			DataManger.Instance.SetInt(DataManger.DataKey.TaskType, num, j);
+			DataManger.Instance.SetInt(DataManger.DataKey.TaskType, id, j);
 		}
 		for (int k = 1; k <= 9; k++)
 		{
@@ -229,12 +229,12 @@ public class TaskStatistics
 			{
 				DataManger.Instance.SetBigNumber(DataManger.DataKey.TaskGoldSecondEarning, new BigNumber());
 			}
-			int num = GetOneTask(getLeftTask(isDailyRefresh: false), isDailyRefresh: false);
-			RemoveTask(num);
-			TaskType taskType = (TaskType)num;
+			int id = GetOneTask(getLeftTask(isDailyRefresh: false), isDailyRefresh: false);
+			RemoveTask(id);
+			TaskType taskType = (TaskType)id;
 			DailyTask dailyTask = new DailyTask(taskType, location);
 			Tasks[taskType] = dailyTask;
-			DataManger.Instance.SetInt(DataManger.DataKey.TaskType, num, location);
+			DataManger.Instance.SetInt(DataManger.DataKey.TaskType, id, location);
 			return dailyTask;
 		}
 		return null;
@@ -271,23 +271,22 @@ public class TaskStatistics
 
 	public int GetOneTask(List<TaskInfo> tasks, bool isDailyRefresh)
 	{
-		int num = 0;
+		int weight = 0;
 		for (int i = 0; i < tasks.Count; i++)
 		{
-			num = ((!isDailyRefresh) ? (num + tasks[i].task_refresh) : (num + tasks[i].task_daily));
+			weight = ((!isDailyRefresh) ? (weight + tasks[i].task_refresh) : (weight + tasks[i].task_daily));
 		}
-		int num2 = UnityEngine.Random.Range(0, num);
+		int rand = UnityEngine.Random.Range(0, weight);
 		int j;
 		for (j = 0; j < tasks.Count; j++)
 		{
-			num2 -= ((!isDailyRefresh) ? tasks[j].task_refresh : tasks[j].task_daily);
-			if (num2 < 0)
+			rand -= ((!isDailyRefresh) ? tasks[j].task_refresh : tasks[j].task_daily);
+			if (rand < 0)
 			{
 				break;
 			}
 		}
-		int result = int.Parse(tasks[j].task_id.Substring(6, 1));
-		return result;
+		return int.Parse(tasks[j].task_id.Substring(6, 1));
 	}
 
 	public bool CheckNeedRefreshReward()
@@ -304,8 +303,8 @@ public class TaskStatistics
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + "1", b: false);
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + "2", b: false);
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + "3", b: false);
-		int @int = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress);
-		DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardProgress, Mathf.Max(@int - 25, 0));
+		int progress = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress);
+		DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardProgress, Mathf.Max(progress - 25, 0));
 		Reward1.Init();
 		Reward2.Init();
 		Reward3.Init();
@@ -313,11 +312,11 @@ public class TaskStatistics
 
 	public void AddCompleteConut()
 	{
-		int @int = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress);
-		DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardProgress, @int + 1);
-		Reward1.Count = @int + 1;
-		Reward2.Count = @int + 1;
-		Reward3.Count = @int + 1;
+		int progress = DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress);
+		DataManger.Instance.SetInt(DataManger.DataKey.TaskRewardProgress, progress + 1);
+		Reward1.Count = progress + 1;
+		Reward2.Count = progress + 1;
+		Reward3.Count = progress + 1;
 	}
 
 	public void AddConut(TaskType type, int count = 1)
