@@ -476,24 +476,24 @@ public class GameClock : SingletonObj<GameClock>
     /// is 10. A rand of 6 fails 6 &lt; 5, becomes 1, and then 1 &lt; 3 returns the second row. When
     /// all weights are zero, rand is 0, no comparison passes and null is returned.
     /// </summary>
-    Reward randomReward(List<Reward> grasses)
+    Reward randomReward(List<Reward> rewards)
     {
         int weight = 0;
-        for (int i = 0; i < grasses.Count; i++)
+        for (int i = 0; i < rewards.Count; i++)
         {
-            weight += grasses[i].weight;
+            weight += rewards[i].weight;
         }
         // The integer overload excludes the upper bound, so rand is in 0 to weight - 1.
         int rand = UnityEngine.Random.Range(0, weight);
-        for (int i = 0; i < grasses.Count; i++)
+        for (int i = 0; i < rewards.Count; i++)
         {
-            if (rand < grasses[i].weight)
+            if (rand < rewards[i].weight)
             {
-                return grasses[i];
+                return rewards[i];
             }
             else
             {
-                rand -= grasses[i].weight;
+                rand -= rewards[i].weight;
             }
         }
         return null;
@@ -689,8 +689,8 @@ public class GameClock : SingletonObj<GameClock>
                 }
                 // When no reset happened, t is the stored future instant, so the remainder counts
                 // down to it.
-                TimeSpan dokDey = new TimeSpan(t.Ticks - now.Ticks);
-                RemainderTime = dokDey.TotalSeconds;
+                TimeSpan left = new TimeSpan(t.Ticks - now.Ticks);
+                RemainderTime = left.TotalSeconds;
         }
         else
         {
@@ -701,8 +701,8 @@ public class GameClock : SingletonObj<GameClock>
             DateTime now = t.AddDays(1);
             now = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
             t = DateTime.Now; 
-            TimeSpan dokDey = new TimeSpan(now.Ticks - t.Ticks);
-            RemainderTime = dokDey.TotalSeconds;
+            TimeSpan left = new TimeSpan(now.Ticks - t.Ticks);
+            RemainderTime = left.TotalSeconds;
 
         }
 
@@ -719,18 +719,18 @@ public class GameClock : SingletonObj<GameClock>
     public string GetTimeString()
     {
 
-        int day = (int)RemainderTime;
-        if (day >= 0)
+        int time = (int)RemainderTime;
+        if (time >= 0)
         {
-            int Seconds = day % 60;
+            int Seconds = time % 60;
 
 
-            day /= 60;
-            int minute = day % 60;
+            time /= 60;
+            int minute = time % 60;
 
 
-            day /= 60;
-            int hour = day;
+            time /= 60;
+            int hour = time;
 
 
 
@@ -882,18 +882,18 @@ public class GameClock : SingletonObj<GameClock>
     public string GetLTOTimeString()
     {
 
-        int day = (int)LtoLeftTime;
-        if (day >= 0)
+        int time = (int)LtoLeftTime;
+        if (time >= 0)
         {
-            int Seconds = day % 60;
+            int Seconds = time % 60;
 
 
-            day /= 60;
-            int minute = day % 60;
+            time /= 60;
+            int minute = time % 60;
 
 
-            day /= 60;
-            int hour = day;
+            time /= 60;
+            int hour = time;
 
 
 
