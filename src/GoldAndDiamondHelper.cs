@@ -63,8 +63,7 @@ public class GoldAndDiamondHelper
         {
             gold = new BigNumber(DataManger.Instance.GetBigNumber(DataManger.DataKey.Gold));
         }
-        var goldText = gold.ToString();
-        RefreshAllGoldTexts(goldText);
+        RefreshAllGoldTexts(gold.ToString());
 
     }
     public void RefreshAllDiamondTexts(int diamond = -1)
