@@ -18,7 +18,6 @@ public class Singleton<T> where T : new()
                 T tmp = default(T);
                 if (tmp != null)
                 {
-                    tmp = default(T);
                     _instance = tmp;
                 }
                 else
