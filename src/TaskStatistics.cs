@@ -181,7 +181,6 @@ public class TaskStatistics
 
 	public void RefreshReward()
 	{
-		DataManger.Instance.GetInt(DataManger.DataKey.TaskRewardProgress);
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + string.Empty + 1, b: false);
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + string.Empty + 2, b: false);
 		DataManger.Instance.SetBool(DataManger.DataKey.TaskReward + string.Empty + 3, b: false);
