@@ -5,21 +5,21 @@ using UnityEngine;
 /// </summary>
 public class BestPrice {
     public ItemInfo Info;
-    public BigNumber Earing;
+    public BigNumber BasePrice;
     public BigNumber Price;
 
     public BestPrice(ItemInfo info, BigNumber price) {
         Info = info;
         Price = price;
-        Earing = new BigNumber();
-        Earing.SetNumber(Info.item_price, Info.price_unit);
+        BasePrice = new BigNumber();
+        BasePrice.SetNumber(Info.item_price, Info.price_unit);
 
     }
 
     public void RefreshPrice() {
         int BuyCount = DataManger.Instance.GetInt(DataManger.DataKey.BuyShuriken, 0, Info.item_level);
-        Earing.SetNumber(Info.item_price, Info.price_unit);
-        Price = BigNumber.Times(Earing, Mathf.Pow( Info.item_price_grow,BuyCount));
+        BasePrice.SetNumber(Info.item_price, Info.price_unit);
+        Price = BigNumber.Times(BasePrice, Mathf.Pow( Info.item_price_grow,BuyCount));
         if (BuffManger.Instance.KnifeDiscount < 1) {
             Price = BigNumber.Times(Price, BuffManger.Instance.KnifeDiscount);
         }

@@ -1074,7 +1074,7 @@ public class Main : View
 		{
 			double ratio = 0;
 			BestPrice current = bestPrices[i];
-			ratio = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
+			ratio = BigNumber.Division(current.Price, current.BasePrice).TryGetDouble();
 			if(ratio < lowestRatio)
 			{
 				lowestRatio = ratio;
@@ -1109,7 +1109,7 @@ public class Main : View
 			}
 			else
 			{
-				ratio = BigNumber.Division(current.Price, current.Earing).TryGetDouble();
+				ratio = BigNumber.Division(current.Price, current.BasePrice).TryGetDouble();
 			}
 			if(ratio < lowestRatio)
 			{
